@@ -1,0 +1,4 @@
+/// <summary>
+/// Parameterless delegate for callbacks.
+/// </summary>
+public delegate void Invokable();

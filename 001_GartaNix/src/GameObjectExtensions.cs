@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// Spawn shorthands that route through PoolManager, all keeping the prefab's own scale.
+/// </summary>
+public static class GameObjectExtensions
+{
+
+    public static GameObject Spawn(this GameObject prefab, Vector3 worldPosition)
+    {
+        return PoolManager.Spawn(prefab, worldPosition, Quaternion.identity, prefab.transform.localScale);
+    }
+
+    public static GameObject Spawn(this GameObject prefab)
+    {
+        return PoolManager.Spawn(prefab, Vector3.zero, Quaternion.identity, prefab.transform.localScale);
+    }
+
+    /// <summary>
+    /// Places the object at its parent's local origin with identity local rotation.
+    /// </summary>
+    public static GameObject Spawn(this GameObject prefab, Transform parent)
+    {            
+        return PoolManager.Spawn(prefab, Vector3.zero, Quaternion.identity, prefab.transform.localScale, parent, true, true);
+    }
+
+    public static GameObject Spawn(this GameObject prefab, Vector3 position, Quaternion rotation, Vector3 scale, Transform parent = null, bool useLocalPosition = false, bool useLocalRotation = false)
+    {
+        return PoolManager.Spawn(prefab, position, rotation, scale, parent, useLocalPosition, useLocalRotation);
+    }
+
+    /// <summary>
+    /// Returns obj to its pool, or destroys it if no pool owns it.
+    /// </summary>
+    public static void Kill(this GameObject obj)
+    {
+        PoolManager.Kill(obj);
+    }
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// Moments in the game flow that change the layered music.
+/// </summary>
+public enum LayerMusicEvent
+{
+    LAUNCH_GAME = 0,
+    ENTER_GAMEPLAY,
+    RESTART_GAME,
+    PLAY_IN_LONG_TIME,
+    ENTER_REVIVE,
+    REVIVE_SUCCESS,
+    ENTER_RESULT,
+    BACK_TO_MAINMENU,
+    ENTER_PAUSE,
+    EXIT_PAUSE,
+    GO_TO_ANOTHER_MENU,
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class UpgradeSkillLevel
+{
+    public float DamageIncrement;
+    public float DurationIncrement;
+    public long Price;
+}

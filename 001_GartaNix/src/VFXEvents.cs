@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Raised when the tower is destroyed so effects play.
+/// </summary>
+public static class VFXEvents
+{
+    public static System.Action TOWER_DESTROY_VFX;
+}
