@@ -357,7 +357,7 @@ namespace ElraLix.Federation {
 		
 		override public string ToString ()
 		{
-			return "credential : "+credential+" fed id : "+fed_id+" client id : "+client_id+" name : "+name;
+			return "credential : "+Credential+" fed id : "+FedId+" client id : "+ClientId+" name : "+Name;
 		}
 	}
 	
