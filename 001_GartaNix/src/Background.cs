@@ -17,7 +17,7 @@ public class Background : MonoBehaviour
 		m_timer += Time.unscaledDeltaTime;
         // The timer wraps only on LOW quality. For example, 5.3 becomes 0.3 with maxTime 5;
         // otherwise it keeps growing.
-        if (GraphicProfiler.GetQualityLevel() == GraphicQualityLevel.LOW)
+        if (GraphicProfiler.GetQualityLevel() == GraphicProfiler.QualityLevel.LOW)
         {
             if (m_timer > maxTime)
             {

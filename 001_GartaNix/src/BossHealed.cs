@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Toolbox.Platform.CoreEvents;
 
 /// <summary>
 /// Boss that spawns rings of orbiting healers each time its health drops below the next threshold;

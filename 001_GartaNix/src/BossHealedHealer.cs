@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Toolbox.Platform.CoreEvents;
 
 /// <summary>
 /// Minion that orbits a BossHealed and periodically heals it; Setup must be called before its first

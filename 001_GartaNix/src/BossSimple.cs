@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Toolbox.Platform.CoreEvents;
 
 /// <summary>
 /// Boss that keeps part of its health in reserve and releases it as batches of simple enemies

@@ -62,9 +62,9 @@ public class CromManager : MonoBehaviour {
     // ================= Configuration from Loop ========================>
     void UpdateGameCampaign(string config)
     {
-        // A remote config is used only when it is non-empty and the campaign is ACTIVE; otherwise
-        // the bundled defaults stay in use.
-        if (!string.IsNullOrEmpty(config) && Singleton<LoopWrapper>.Instance.GetGameCampaignStatus() == CampaignStatus.ACTIVE)
+        // A remote config is used only when it is non-empty and the campaign fetch succeeded;
+        // otherwise the bundled defaults stay in use.
+        if (!string.IsNullOrEmpty(config) && Singleton<LoopWrapper>.Instance.GetGameCampaignStatus() == LoopWrapper.ACTION_RESULT.SUCCESSFUL)
         {
             Utility.Log("[CROM] GET NEW GAME CRM Campaign!!!");
 

@@ -27,9 +27,9 @@ public static class GameEvents
     public static System.Action ON_SKILL_SHOCKWAVE_ACTIVATED;
     public static System.Action ON_SKILL_ALLY_ACTIVATED;
     /// <summary>
-    /// First float is the slow factor, second the slow duration.
+    /// First float is the slow duration, second the slow factor.
     /// </summary>
-    public static System.Action<float, float> ON_SKILL_TIME_BUBBLE_ACTIVATED;       // SLOW_FACTOR & SLOW_DURATION
+    public static System.Action<float, float> ON_SKILL_TIME_BUBBLE_ACTIVATED;       // SLOW_DURATION & SLOW_FACTOR
     public static System.Action<float> ON_SKILL_ELECTRIC_ACTIVATED;                 // SLOW_DURATION
     public static System.Action<float> ON_SKILL_PUSH_ACTIVATED;
 

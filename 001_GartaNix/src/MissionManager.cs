@@ -189,7 +189,7 @@ public class MissionManager : MonoBehaviour
 				TrackingGameEvents.ON_MISSION_COMPLETED.Invoke(activeMissionID.ToString(), difficulty, GetLastActiveTime());				// "Progress_Complete" Event
 				TrackingGameEvents.ON_CURRENCY_ITEM_INCOME.Invoke(RewardAmount, TrackingEvents.TRACKING_ITEM_NAME.COIN, TrackingEvents.TRACKING_INCOME_SOURCE.TRACKING_INCOME_SOURCE_CHALLENGE_REWARD);		// "Currency_Wild_Value_ItemCurr_SubCurr" Event
 
-				GameEvents.ON_MISSION_COMPLETED.Invoke(difficulty);
+				GameEvents.ON_MISSION_COMPLETED.Raise(difficulty);
 				OnActiveMissionComplete (RewardAmount, activeMissionID);
 			}
 		}
@@ -614,7 +614,7 @@ public class MissionManager : MonoBehaviour
 		// Upgrade Tower
 		GameEvents.ON_TOWER_UPGRADE_FINISHED += (Tower.Characteristic towerCharacteristic) =>
 		{
-			if (towerCharacteristic == Tower.Characteristic.DAMAGE)
+			if (towerCharacteristic == Tower.Characteristic.Damage)
 			{
 				missionItems[MissionID.UpgradeTowerDamage].Increase(1);
 			}

@@ -439,7 +439,7 @@ public class SoundMgr : MonoBehaviour
 
     public AudioSource PlaySFX(SoundDefine.ID soundID)
     {
-        if (soundID == SoundDefine.ID.NULL)
+        if (soundID == SoundDefine.ID.NONE)
         {
             return null;
         }

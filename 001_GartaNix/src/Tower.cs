@@ -1,6 +1,5 @@
 using System.Collections;
 using ElraLix;
-using ElraLix.Analytics;
 using ElraLix.Tweens;
 using TMPro;
 using UnityEngine;
@@ -393,7 +392,7 @@ public class Tower : MonoBehaviour
 
     private bool DetectTarget()
     {
-        if (GameManager.Instance.State != GameManager.GameState.RUNNING)
+        if (GameManager.Instance.State != GameManager.GameState.PLAYING)
         {
             return false;
         }

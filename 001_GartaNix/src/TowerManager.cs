@@ -26,7 +26,7 @@ public class TowerManager : MonoBehaviour
         }
     }
 
-    const int MAX_TOWER = 3;
+    const int MAX_TOWER = 4;
 
     void Start()
     {

@@ -211,6 +211,7 @@ public class TowerSkillController : MonoBehaviour
 
         // Everything from here assumes CurrentSkill has a counter; only NONE is filtered out.
         m_towerVFXController.PlaySkill( CurrentSkill );
+        VFXEvents.GLOBAL_SKILL_VFX.Raise(CurrentSkill);
 
         if (!ProfileManager.Instance.userProfile.Stats.SkillUsageCounter.ContainsKey((int)CurrentSkill))
         {
@@ -452,11 +453,10 @@ public class TowerSkillController : MonoBehaviour
     private void ReloadSkillActivated()
     {
         // Reload resets the current skill's cooldown, but never its own.
-        if (CurrentSkill == SkillType.RELOAD) 
+        if (CurrentSkill == SkillType.RELOAD || CurrentSkill == SkillType.NONE) 
         {
             return;
         }
-        // Assumes CurrentSkill is not NONE; a NONE skill has no counter and the lookup throws.
         cooldownCounters[CurrentSkill].CurrentTime = 0;
 
         GameObject go = prefabReload.Spawn();
@@ -465,16 +465,19 @@ public class TowerSkillController : MonoBehaviour
 
     public void TurnOffBursting() {
         tower.IsBursting = false;
+        VFXEvents.STOP_GLOBAL_SKILL_VFX.Raise(SkillType.BURST);
         m_towerVFXController.PlayBurstSkillVFX( false );
     }
 
     private void TurnOffLaser()
     {
         laser.gameObject.SetActive(false);
+        VFXEvents.STOP_GLOBAL_SKILL_VFX.Raise(SkillType.LASER);
     }
 
     private void TurnOffAllies()
     {
+        VFXEvents.STOP_GLOBAL_SKILL_VFX.Raise(SkillType.ALLY);
         for (int i = 0; i < allies.Length; i++)
         {
             allies[i].SetActive(false);

@@ -84,6 +84,7 @@ public class TrackingEvents
     /// </summary>
     public enum TRACKING_CHALLENGE_ID
     {
+        TRACKING_CHALLENGE_ID_UNDEFINED = 0,
         TRACKING_CHALLENGE_ID_KILL_T1_ENEMY = 353313,
         TRACKING_CHALLENGE_ID_KILL_T2_ENEMY = 353314,
         TRACKING_CHALLENGE_ID_KILL_T3_ENEMY = 353315,
@@ -149,6 +150,7 @@ public class TrackingEvents
     /// </summary>
     public enum TRACKING_ACHIEVEMENT_NAME
     {
+        TRACKING_ACHIEVEMENT_NAME_UNDEFINED = 0,
         TRACKING_ACHIEVEMENT_NAME_WAVE_1 = 344219,
         TRACKING_ACHIEVEMENT_NAME_WAVE_2 = 344220,
         TRACKING_ACHIEVEMENT_NAME_WAVE_3 = 344221,
@@ -192,6 +194,8 @@ public class TrackingEvents
     /// </summary>
     public enum TRACKING_ITEM_NAME
     {
+        UNDEFINED = 0,
+        COIN = 1,
         TRACKING_ITEM_NAME_TOWER_FIRST_BUY = 339987,
         TRACKING_ITEM_NAME_TOWER_DAMAGE = 339787,
         TRACKING_ITEM_NAME_TOWER_SPEED = 339788,

@@ -90,10 +90,9 @@ public class UIUpgradePanel : MonoBehaviour
 
         long damLvl = tower.DamageLevel + 1;
         double nextDamageCost = towerConfig.GetAttDamageCost(damLvl);
-        // Cost is added to both currencies. Whether this adds or subtracts depends on the sign
-        // convention used by GameManager and TowerConfig.
-        GameManager.Instance.RealCurrency += nextDamageCost;
-        GameManager.Instance.VisualCurrency += nextDamageCost;
+        // The cost is a positive price, charged to both currencies.
+        GameManager.Instance.RealCurrency -= nextDamageCost;
+        GameManager.Instance.VisualCurrency -= nextDamageCost;
         // The cost is read before upgrading, so the charge and tracking use the level being
         // bought.
         tower.UpgradeDamage(1, false);
@@ -112,8 +111,8 @@ public class UIUpgradePanel : MonoBehaviour
 
         long speedLvl = tower.SpeedLevel + 1;
         double nextSpeedCost = towerConfig.GetAttSpeedCost(speedLvl);
-        GameManager.Instance.RealCurrency += nextSpeedCost;
-        GameManager.Instance.VisualCurrency += nextSpeedCost;
+        GameManager.Instance.RealCurrency -= nextSpeedCost;
+        GameManager.Instance.VisualCurrency -= nextSpeedCost;
         tower.UpgradeSpeed(1, false);
         ProfileManager.Instance.userProfile.Stats.AmountOfSpeedUpgrade += 1;
         TrackingGameEvents.ON_CURRENCY_SPENT.Raise(TrackingEvents.TRACKING_ITEM_NAME.TRACKING_ITEM_NAME_TOWER_SPEED, nextSpeedCost, (int)speedLvl);

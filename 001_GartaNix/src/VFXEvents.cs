@@ -6,4 +6,6 @@ using UnityEngine;
 public static class VFXEvents
 {
     public static System.Action TOWER_DESTROY_VFX;
+    public static System.Action<SkillType> GLOBAL_SKILL_VFX;
+    public static System.Action<SkillType> STOP_GLOBAL_SKILL_VFX;
 }

@@ -531,7 +531,7 @@ namespace GartaNix
 
             // The timer is created only here, and the pause handler and the status update both do
             // nothing until it exists.
-            s_brideCheckInternetStatusTimer = new Timer(CHECK_INTERNET_INTERVAL_SEC, true);
+            s_brideCheckInternetStatusTimer = new atlas.Timer(CHECK_INTERNET_INTERVAL_SEC, true);
         }
 
         private void InternetStatusCallbacker(INTERNET_STATUS status)

@@ -4,15 +4,8 @@ using AOT;
 using UnityEngine;
 using UnityEngine.UI;
 using atlas;
-using atlas.OnlineLibsUtils;
+using static atlas.OnlineLibsUtils;
 using atlas.SocialLib;
-using atlas.Localization;
-using atlas.GeoIp;
-using atlas.Nodes;
-using atlas.Link;
-using atlas.RuleEngineJsonModel.EvaluatorJSONLogic;
-using atlas.OnlineLibsUtils.MiniJSON;
-using atlas.PopUpsLib;
 
 namespace GartaNix
 {
@@ -203,7 +196,7 @@ namespace GartaNix
 		/// </summary>
 		static private void CheckForFederationResponse(Action<bool, DateTime> action, int timeOutSec = 10)
 		{
-			HTTPUtils.SendHttpGet("https://federation.example", response =>
+			HTTPUtils.SendHttpGet(Environment.GetEnvironmentVariable("GARTANIX_FEDERATION_URL") ?? "https://federation.example", response =>
 				{
 					if (action == null)
 						return;
@@ -257,19 +250,19 @@ namespace GartaNix
 				s_isAnubisInit = true;
 			}
 
-			if ((s_bridgeStatus & BridgeStatus.SAVEGAME_CLOUD_NOT_INITIALIZED) == 0 && !s_isSaveGameCloudInit)
+			if ((s_bridgeStatus & BridgeStatus.SAVEGAME_NOT_INITIALIZED) == 0 && !s_isSaveGameCloudInit)
 			{
 				Utility.Log("[GartaNix.LoopWrapper] s_isSaveGameCloudInit = true");
 				s_isSaveGameCloudInit = true;
 			}
 
-			if ((s_bridgeStatus & BridgeStatus.ONLINEFW_NOT_INITIALIZED) == 0 && !s_isOnlineFrameworkInit)
+			if ((s_bridgeStatus & BridgeStatus.OF_NOT_INITIALIZED) == 0 && !s_isOnlineFrameworkInit)
 			{
 				Utility.Log("[GartaNix.LoopWrapper] s_isOnlineFrameworkInit = true");
 				s_isOnlineFrameworkInit = true;
 			}
 
-			if ((s_bridgeStatus & BridgeStatus.INGAME_BROWSER_NOT_INITIALIZED) == 0 && !s_isInGameBrowserInit)
+			if ((s_bridgeStatus & BridgeStatus.IGB_NOT_INITIALIZED) == 0 && !s_isInGameBrowserInit)
 			{
 				Utility.Log("[GartaNix.LoopWrapper] s_isInGameBrowserInit = true");
 				s_isInGameBrowserInit = true;
@@ -281,13 +274,13 @@ namespace GartaNix
 				s_isIGPInit = true;
 			}
 
-			if ((s_bridgeStatus & BridgeStatus.CHAT_LIB_NOT_INITIALIZED) == 0 && !s_isChatLibInit)
+			if ((s_bridgeStatus & BridgeStatus.CHAT_NOT_INITIALIZED) == 0 && !s_isChatLibInit)
 			{
 				Utility.Log("[GartaNix.LoopWrapper] s_isChatLibInit = true");
 				s_isChatLibInit = true;
 			}
 
-			if ((s_bridgeStatus & BridgeStatus.CE_LIB_NOT_INITIALIZED) == 0 && !s_isCeLibInit)
+			if ((s_bridgeStatus & BridgeStatus.CELIB_NOT_INITIALIZED) == 0 && !s_isCeLibInit)
 			{
 				Utility.Log("[GartaNix.LoopWrapper] s_isCeLibInit = true");
 				s_isCeLibInit = true;
@@ -295,7 +288,7 @@ namespace GartaNix
 
 			// InitPopUp is inside the latch, so it runs only on the first Update that sees the
 			// popup bit cleared.
-			if ((s_bridgeStatus & BridgeStatus.POPUP_NOT_INITIALIZED) == 0 && !s_isPopUpsInit)
+			if ((s_bridgeStatus & BridgeStatus.POPUPS_NOT_INITIALIZED) == 0 && !s_isPopUpsInit)
 			{
 				Utility.Log("[GartaNix.LoopWrapper] s_isPopUpsInit = true");
 				s_isPopUpsInit = true;
@@ -365,7 +358,6 @@ namespace GartaNix
 			}
 		}
 
-		public delegate void InternetStatusCallback(int status);
 		[LoopDummyMethodInfo(DummyBody = @"if(callback!=null) callback(INTERNET_STATUS.CONNECTED);")]
 		public void RegisterInternetStatusCallback(InternetStatusCallback callback)
 		{
@@ -376,7 +368,6 @@ namespace GartaNix
 			internetStatusHandler -= callback;
 		}
 
-		public delegate void InitLibsStatusCallback(int status);
 		public void RegisterInitLibsStatusCallback(InitLibsStatusCallback callback)
 		{
 			initLibsStatusHandler += callback;

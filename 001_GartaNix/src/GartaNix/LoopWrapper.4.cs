@@ -197,7 +197,7 @@ namespace GartaNix
                         RequestAccessToken();
                         if (facebookLoginGaiaHandler != null)
                         {
-                            facebookLoginGaiaHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.UNSUCCESSFUL);
+                            facebookLoginGaiaHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED);
                         }
                     }
                     break;
@@ -242,7 +242,7 @@ namespace GartaNix
                         _facebookUserInfo.UID = userId;
                         if (facebookGetUserIdResultHandler != null)
                         {
-                            facebookGetUserIdResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.UNSUCCESSFUL, userId, errorMsg);
+                            facebookGetUserIdResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED, userId, errorMsg);
                         }
                     }
                     break;
@@ -276,7 +276,7 @@ namespace GartaNix
                         }
                         if (facebookGetUserNameResultHandler != null)
                         {
-                            facebookGetUserNameResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.UNSUCCESSFUL, userName, errorMsg);
+                            facebookGetUserNameResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED, userName, errorMsg);
                         }
                     }
                     break;
@@ -295,7 +295,7 @@ namespace GartaNix
                         }
                         if (facebookGetUserAvatarResultHandler != null)
                         {
-                            facebookGetUserAvatarResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.UNSUCCESSFUL, avatarUrl, errorMsg);
+                            facebookGetUserAvatarResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED, avatarUrl, errorMsg);
                         }
                     }
                     break;
@@ -533,11 +533,11 @@ namespace GartaNix
             // Passing null clears the callback, so no later config is delivered.
             gameConfigCallback = action;
 
-            // It fires straight away only while the status is UNKNOWN_STATUS. If it is registered
+            // It fires straight away only while the status is UNKNOWN_ERROR. If it is registered
             // after a fetch has already finished as SUCCESSFUL, it is not called until the next
             // fetch.
             if (gameConfigCallback != null)
-                if (gameCampaignStatus == ACTION_RESULT.UNKNOWN_STATUS)
+                if (gameCampaignStatus == ACTION_RESULT.UNKNOWN_ERROR)
                     gameConfigCallback(gameCampaign);
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using POP_UP_POSITION = atlas.PopUpsLib.PopUpPosition;
 using POP_UP_SHOW_RESULT_CODE = atlas.PopUpsLib.PopUpShowResultCode;
 using POP_UP_QUESTION_RESULT = atlas.PopUpsLib.PopUpQuestionResult;
@@ -66,7 +65,7 @@ namespace GartaNix {
         #endregion
 
         private const float CHECK_INTERNET_INTERVAL_SEC = 30;
-        private Timer s_brideCheckInternetStatusTimer = null;
+        private atlas.Timer s_brideCheckInternetStatusTimer = null;
 
         bool s_isNeedCallConnectToFedCallback = false;
         int s_connectToFedStatus;
@@ -84,7 +83,7 @@ namespace GartaNix {
         private Queue<BridgeInitializedEvent> m_bridgeInitializedEventQueue = new Queue<BridgeInitializedEvent>();
         private Queue<UserMusicStatusChangedEvent> m_userMusicStatusChangedEventQueue = new Queue<UserMusicStatusChangedEvent>();
         private bool s_bridgeInitialized = false;
-        private Timer s_brideInitRetryTimer = null;
+        private atlas.Timer s_brideInitRetryTimer = null;
         private TimeSpan offsetServerTime = TimeSpan.Zero;
 
         #region GaiaFunctions
@@ -442,7 +441,7 @@ namespace GartaNix {
 
                     atlas.AdsManager.AdsResult result = atlas.AdsManager.CheckAdAvailable(atlas.AdsManager.AdType.INCENTIVISED, location);
 
-                    if (result != atlas.AdsManager.AdsResult.OK)
+                    if (result != atlas.AdsManager.AdsResult.SUCCESS)
                     {
                         // AdsManagerLib don't send OnAdCheck callback in case of failure
                         // Make him here
@@ -524,7 +523,7 @@ namespace GartaNix {
 
                 atlas.AdsManager.AdsResult result = atlas.AdsManager.ShowIncentivized(location, waitingForDelivery);
 
-                if (result != atlas.AdsManager.AdsResult.OK)
+                if (result != atlas.AdsManager.AdsResult.SUCCESS)
                 {
                     Utility.Log("[GartaNix.AdsHelper] ShowIncentivized Invoked Error=" + result.ToString());
                     // A failed start sends the error to the caller at once, then releases the slot

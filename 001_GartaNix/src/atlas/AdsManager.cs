@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using AOT;
 using System.Collections.Generic;
-using details;
 using System.ComponentModel;
 
 namespace atlas
@@ -26,6 +25,8 @@ namespace atlas
 			VUNGLE,
 			[Description("MOPUB")]
 			MOPUB,
+			[Description("MEDIATION")]
+			MEDIATION,
 		}
 
 		/// <summary>

@@ -2,14 +2,9 @@ using UnityEngine;
 using AOT;
 using System;
 using System.Runtime.InteropServices;
-using atlas.CRM;
-using atlas.Gaia;
 using atlas.IAP;
-using UnityEngine.Networking;
 using atlas.SocialLib;
 using System.Text;
-using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 namespace atlas
 {
     public class Bridge : MonoBehaviour
@@ -277,16 +272,16 @@ namespace atlas
             if(IAPManager.RegisterTransactionCompletedCallback(IAPManager.s_transactionCompletedCallback) != ResponseValue.SUCCESS)
                 PrintLog("ATLAS C# Warning: iap transaction completed callback not registered");
 
-            if (CRM.CRM.RegisterTriggerPointcutCallback(CRM.CRM.s_triggerPointcutCallback) != ResponseValue.SUCCESS)
+            if (CRM.RegisterTriggerPointcutCallback(CRM.s_triggerPointcutCallback) != ResponseValue.SUCCESS)
                 PrintLog("ATLAS C# Warning: trigger pointcut callback not registered");
 
-            if (CRM.CRM.RegisterCrmConfigRefreshedCallback(CRM.CRM.s_crmConfigRefreshedCallback) != ResponseValue.SUCCESS)
+            if (CRM.RegisterCrmConfigRefreshedCallback(CRM.s_crmConfigRefreshedCallback) != ResponseValue.SUCCESS)
                 PrintLog("ATLAS C# Warning: crm refresh callback not registered");
 
-            if (Gaia.Gaia.RegisterGaiaInitCallback(Gaia.Gaia.s_gaiaInitCallback) != ResponseValue.SUCCESS)
+            if (Gaia.RegisterGaiaInitCallback(Gaia.s_gaiaInitCallback) != ResponseValue.SUCCESS)
                 PrintLog("ATLAS C# Warning: gaia init callback not registered");
 
-            if (Gaia.Gaia.RegisterGaiaListDatacentersCallback(Gaia.Gaia.s_gaiaListDatacentersCallback) != ResponseValue.SUCCESS)
+            if (Gaia.RegisterGaiaListDatacentersCallback(Gaia.s_gaiaListDatacentersCallback) != ResponseValue.SUCCESS)
                 PrintLog("ATLAS C# Warning: gaia list datacenters callback not registered");
 
             if (GLSocialManager.GLSocialRegisterAutoLoginCompletedCallback(SNS.Facebook, GLSocialManager.s_fbLoginChangedCompletedCallback) != ResponseValue.SUCCESS)

@@ -1,0 +1,6 @@
+public enum EnemyState
+{
+    MOVING,
+    DEAD,
+    REACHED_END,
+}
