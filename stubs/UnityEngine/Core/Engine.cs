@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: the player loop (lifecycle messages, coroutines, Invoke, destroys,
-// Instantiate), MonoBehaviour, Time, and the host API that drives it.
+// Stand-in for the Unity engine: the player loop, MonoBehaviour lifecycle, coroutines, Invoke, Instantiate, Time and the host API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -144,7 +143,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> behaviours = new List<Component>();
-        internal static readonly List<(Object obj, double at)> pendingDestroys = new List<(Object, double)>();
+        internal static readonly List<Object> pendingDestroys = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
@@ -180,17 +179,14 @@ namespace UnityEngine
             {
                 if (Time.now + Epsilon < i.at || !invokes.Remove(i)) continue;
                 if (FindMethod(i.owner.GetType(), i.method) == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
-                else if (!i.owner.destroyed) Send(i.owner, i.method);
+                else Send(i.owner, i.method);
             }
             RunCoroutines(false);
             UpdatePass("LateUpdate");
             RunCoroutines(true);
-            foreach ((Object obj, double at) d in pendingDestroys.ToArray())
-            {
-                if (d.at > Time.now + Epsilon) continue;
-                pendingDestroys.Remove(d);
-                DestroyNow(d.obj);
-            }
+            Object[] destroys = pendingDestroys.ToArray();
+            pendingDestroys.Clear();
+            foreach (Object obj in destroys) DestroyNow(obj);
             objects.RemoveAll(o => o.destroyed);
             behaviours.RemoveAll(c => c.destroyed);
             coroutines.RemoveAll(c => c.done);
@@ -211,7 +207,11 @@ namespace UnityEngine
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == name && m.GetParameters().Length <= 1) { found = m; break; }
+                    if (m.Name == name && m.GetParameters().Length <= 1)
+                    {
+                        found = m;
+                        break;
+                    }
                 }
             }
             messages[(type, name)] = found;

@@ -95,7 +95,11 @@ namespace UnityEngine
         {
             t = Mathf.Clamp01(t);
             float d = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-            if (d < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
+            if (d < 0f)
+            {
+                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+                d = -d;
+            }
             float wa = 1f - t, wb = t;
             if (d < 0.9995f)
             {

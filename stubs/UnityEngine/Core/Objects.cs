@@ -25,8 +25,10 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays);
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) { if (obj) Engine.pendingDestroys.Add((obj, Time.time + t)); }
+        public static void Destroy(Object obj)
+        {
+            if (obj) Engine.pendingDestroys.Add(obj);
+        }
 
         public static void DontDestroyOnLoad(Object target)
         {
