@@ -430,6 +430,24 @@ namespace UnityEngine
             }
         }
 
+        // As Unity's serializer: no serialized field of a [Serializable] plain class type is left null.
+        internal static void CreateSerialized(object target, int depth)
+        {
+            for (Type t = target.GetType(); depth <= 10 && t != null && t != typeof(Object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.GetValue(target) != null) continue;
+                    if (!ft.IsClass || ft.IsAbstract || ft.IsArray || !ft.IsDefined(typeof(SerializableAttribute), false) || typeof(Object).IsAssignableFrom(ft)
+                        || typeof(Delegate).IsAssignableFrom(ft) || ft.Namespace?.StartsWith("System") == true) continue;
+                    object value = Activator.CreateInstance(ft, true);
+                    f.SetValue(target, value);
+                    CreateSerialized(value, depth + 1);
+                }
+            }
+        }
+
         private static object CopyValue(object value, Dictionary<object, object> map, int depth)
         {
             if (value == null) return null;

@@ -105,7 +105,12 @@ namespace UnityEngine
                 if (type == typeof(RectTransform) && !(transform is RectTransform)) transform.ReplaceWith(new RectTransform());
                 return transform;
             }
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (!components.Exists(k => r.m_Type0.IsInstanceOfType(k))) AddComponent(r.m_Type0);
+            }
             Component c = AttachComponent((Component)Activator.CreateInstance(type, true));
+            Engine.CreateSerialized(c, 0);
             Engine.Sync(this);
             return c;
         }

@@ -39,8 +39,11 @@ namespace UnityEngine
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 
+    // A 1080 x 1920 phone; SetResolution changes the render size, not the physical one.
     public static class Screen
     {
+        internal const float PhysicalWidth = 1080f, PhysicalHeight = 1920f;
+
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static float dpi => 420f;
@@ -73,7 +76,8 @@ namespace UnityEngine
         DownArrow = 274
     }
 
-    // Fed by the host; what is fed shows for the next frame only (the mouse position stays).
+    // Fed by the host in physical pixels, reported in the current resolution's pixels; what is fed shows
+    // for the next frame only (the mouse position stays).
     public static class Input
     {
         private static Vector3 position;
@@ -81,7 +85,7 @@ namespace UnityEngine
         private static bool click, fedClick;
         private static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), fedKeys = new HashSet<KeyCode>();
 
-        public static Vector3 mousePosition => position;
+        public static Vector3 mousePosition => new Vector3(position.x * Screen.width / Screen.PhysicalWidth, position.y * Screen.height / Screen.PhysicalHeight);
         public static bool GetMouseButtonDown(int button) => button == 0 && click;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 
@@ -191,7 +195,7 @@ namespace UnityEngine
             }
         }
 
-        private static Object Load(string path, Type type)
+        internal static Object Load(string path, Type type)
         {
             if (cache.TryGetValue((path, type), out Object found)) return found;
             string file = Path.Combine(EngineHost.ResourcesRoot, path);
@@ -231,7 +235,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public RequireComponent(Type requiredComponent) { }
+        public Type m_Type0;
+
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]

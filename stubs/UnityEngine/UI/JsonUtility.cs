@@ -11,8 +11,9 @@ using System.Text.Json;
 namespace UnityEngine
 {
     // Public or [SerializeField] instance fields (not readonly, not [NonSerialized]) of primitive, string,
-    // enum (as int), [Serializable] class/struct, array and List<T> types; no properties, dictionaries or
-    // object references; a null nested object is written with its defaults; nesting stops at depth 10.
+    // enum (as int), [Serializable] class/struct, array and List<T> types; no properties or dictionaries;
+    // engine asset references are read from their Resources path and not written; a null nested object
+    // is written with its defaults; nesting stops at depth 10.
     public static class JsonUtility
     {
         private const int MaxDepth = 10;
@@ -44,7 +45,7 @@ namespace UnityEngine
             }
         }
 
-        private static List<FieldInfo> Fields(Type type, int depth)
+        private static List<FieldInfo> Fields(Type type, int depth, bool read = false)
         {
             List<FieldInfo> fields = new List<FieldInfo>();
             for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType)
@@ -54,7 +55,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
-                    if (!Supported(f.FieldType, depth)) continue;
+                    if (!Supported(f.FieldType, depth) && !(read && IsAsset(f.FieldType))) continue;
                     fields.Insert(at++, f);
                 }
             }
@@ -72,6 +73,8 @@ namespace UnityEngine
         private static bool IsList(Type t) => t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
 
         private static Type Element(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+
+        private static bool IsAsset(Type t) => typeof(Object).IsAssignableFrom(IsList(t) ? Element(t) : t);
 
         private static bool IsNested(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract
             && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
@@ -113,7 +116,7 @@ namespace UnityEngine
         private static void ReadObject(JsonElement e, object target, int depth)
         {
             if (e.ValueKind != JsonValueKind.Object) return;
-            foreach (FieldInfo f in Fields(target.GetType(), depth))
+            foreach (FieldInfo f in Fields(target.GetType(), depth, true))
             {
                 if (e.TryGetProperty(f.Name, out JsonElement v)) f.SetValue(target, ReadValue(v, f.FieldType, f.GetValue(target), depth));
             }
@@ -124,6 +127,7 @@ namespace UnityEngine
             switch (v.ValueKind)
             {
                 case JsonValueKind.String:
+                    if (typeof(Object).IsAssignableFrom(t)) return Resources.Load(v.GetString(), t);
                     return t == typeof(string) ? v.GetString() : current;
                 case JsonValueKind.True:
                 case JsonValueKind.False:
