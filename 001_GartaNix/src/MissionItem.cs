@@ -58,6 +58,7 @@ public class MissionItem
 
 	public void ForceComplete()
 	{
+		isCompleted = true;
 	}
 	#endregion
 

@@ -265,18 +265,26 @@ public class MissionManager : MonoBehaviour
 	#region Cheat Func
 	public void CheatCompleteMisison()
 	{
+		missionItems[activeMissionID].ForceComplete();
 	}
 
 	public void CheatSkipCoolDown()
 	{
+		activatedTimeSpan = interval;
 	}
 
 	public void CheatIncreaseDifficult()
 	{
+		if (difficulty < MAX_DIFFICULTY_COUNT - 1) difficulty++;
+		ResetAllMissions();
 	}
 
 	public void CheatReset()
 	{
+		PlayerPrefs.DeleteKey(LAST_ACTIVATE_TIME_KEY);
+		PlayerPrefs.DeleteKey(ACTIVE_MISSION_ID_KEY);
+		PlayerPrefs.DeleteKey(DIFFICULTY_KEY);
+		File.Delete(Path.Combine(Application.persistentDataPath, FILE_NAME));
 	}
 	#endregion
 

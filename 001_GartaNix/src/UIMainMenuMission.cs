@@ -75,6 +75,7 @@ public class UIMainMenuMission : MonoBehaviour
 
     public void OnClick()
     {
+        UIEvent.UI_OPEN_MISSION_POPUP.Raise();
     }
 
     void OnShowMainMenu(bool isShow)
