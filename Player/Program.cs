@@ -6,6 +6,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -43,7 +44,11 @@ public static class Player
                 EngineHost.Wait(F(arg));
                 return;
             case "tap":
-                EngineHost.Tap(new Vector2(F(head), F(last)));
+                Vector2 at = new Vector2(F(head), F(last));
+                if (!OnBanner(at) || ATLAS_StandIn_TapBanner() == 0)
+                {
+                    EngineHost.Tap(at);
+                }
                 break;
             case "click":
             case "hold":
@@ -111,6 +116,18 @@ public static class Player
         T found = Object.FindObjectsOfType<T>().Where(kind).Where(usable).FirstOrDefault(c => c.name == name || ("/" + Path(c.transform)).EndsWith("/" + name)
             || c.GetComponentInChildren<Text>()?.text == name);
         return found != null ? found.gameObject : null;
+    }
+
+    // The SDK stand-in's banner takes a tap on it while one is shown (its reward comes as the SDK sends it).
+    [DllImport("Atlas")] static extern int ATLAS_StandIn_TapBanner();
+
+    // On the banner: its size (dp) at the top centre of the screen, where the game shows it.
+    static bool OnBanner(Vector2 at)
+    {
+        int w = 0, h = 0;
+        atlas.AdsManager.GetBannerSize(ref w, ref h);
+        float dp = Screen.dpi / 160f;
+        return at.y >= 1920f - h * dp && Mathf.Abs(at.x - 540f) <= w * dp / 2f;
     }
 
     static float F(string number) => float.Parse(number, CultureInfo.InvariantCulture);

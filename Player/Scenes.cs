@@ -134,7 +134,7 @@ public static class Scenes
         GameObject towers = Find<TowerManager>().gameObject;
         for (int i = 0; i < 4; i++)
         {
-            Tower(Child(towers, "Tower" + i));
+            Tower(Child(towers, "Tower" + i), (i - 1.5f) * 1.3f);
         }
         GameObject cp = Find<CarePackageManager>().gameObject;
         for (int w = 0; w < 2; w++)
@@ -152,9 +152,10 @@ public static class Scenes
         music.clip = (AudioClip)Get(Find<MusicController>(), "normalSong");
         Set(Find<SoundMgr>(), "m_IGMusicController", music);
         GameObject content = (GameObject)Get(Find<UISettingsPopup>(), "content");
+        ToggleGroup languages = (ToggleGroup)Add(content, typeof(ToggleGroup));
         foreach (Language language in Enum.GetValues(typeof(Language)))
         {
-            Set(Add(Child(content, language.ToString()), typeof(UILanguageBtn)), "language", language);
+            Set(Add(Child(content, language.ToString()), typeof(UILanguageBtn)), "language", language).GetComponent<Toggle>().group = languages;
         }
         GameObject pools = Find<PoolManager>().gameObject;
         foreach (KeyValuePair<string, GameObject> p in prefabs.Where(p => p.Key.StartsWith("prefab")))
@@ -164,9 +165,9 @@ public static class Scenes
         Drain();
     }
 
-    static void Tower(GameObject tower)
+    static void Tower(GameObject tower, float x)
     {
-        tower.transform.position = new Vector3(0f, -4f, 0f);
+        tower.transform.position = new Vector3(x, -4f, 0f);
         Add(tower, typeof(Tower));
         GameObject panel = Child(tower, "panelUpgrade");
         Add(panel, typeof(UIUpgradePanel));
@@ -216,6 +217,9 @@ public static class Scenes
                 break;
             case Laser _:
                 Box(go, new Vector2(0.6f, 10f), new Vector2(0f, 5f));
+                break;
+            case SpawnManager _:
+                go.transform.position = new Vector3(0f, 4f, 0f);
                 break;
             case DangerZone _:
                 go.transform.position = new Vector3(0f, -3f, 0f);

@@ -11,6 +11,17 @@ public class UINoAdsBtn : MonoBehaviour
     void Awake()
     {
         btn = GetComponent<Button>();
+        UIEvent.UI_SET_BTN_NO_ADS_ACTIVE += SetActive;
+    }
+
+    void OnDestroy()
+    {
+        UIEvent.UI_SET_BTN_NO_ADS_ACTIVE -= SetActive;
+    }
+
+    private void SetActive(bool isActive)
+    {
+        gameObject.SetActive(isActive);
     }
 
     void Update()

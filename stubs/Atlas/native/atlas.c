@@ -3,7 +3,9 @@
  * Exports every DllImport("Atlas") entry point of atlas/Bridge.cs and atlas/AdsManager.cs.
  * The bridge goes INITIAL -> CREATED (ATLAS_CreateFromJson) -> 0, all initialized, once the init
  * callback given to ATLAS_InitializeBridge has been called from ATLAS_Update. Ads are played as
- * watched: every ad event is delivered on the next ATLAS_Update. C# bool is a 4-byte int here.
+ * watched: every ad event is delivered on the next ATLAS_Update. A shown banner is a rewarded one:
+ * ATLAS_StandIn_TapBanner (the player's tap on it) delivers its reward on the next ATLAS_Update.
+ * C# bool is a 4-byte int here.
  */
 #include <stdarg.h>
 #include <stdio.h>
@@ -251,6 +253,16 @@ int ATLAS_AdsManager_ChangeNativePosition(unsigned int posX, unsigned int posY, 
 
 int ATLAS_AdsManager_ShowInterstitial(const char *location) { return Show(INTERSTITIAL, location); }
 int ATLAS_AdsManager_ShowIncentivized(const char *location, int waitForDelivery) { (void)waitForDelivery; return Show(INCENTIVISED, location); }
+
+/* Not in AdsManager.cs: the player taps the shown banner (the Player's tap on its strip). Returns 0 when none is shown. */
+int ATLAS_StandIn_TapBanner(void)
+{
+    if (!s_shown[BANNER])
+        return 0;
+    Log("[Atlas stand-in] banner tapped at %s", s_shownLocation[BANNER]);
+    Queue(EV_REWARD, BANNER, s_shownLocation[BANNER]);
+    return 1;
+}
 
 int ATLAS_AdsManager_HideAd(int adType)
 {

@@ -30,7 +30,12 @@ namespace UnityEngine
 
         public static void Tap(Vector2 screenPosition) => Input.Feed(screenPosition);
         public static void KeyDown(KeyCode key) => Input.Feed(key);
-        public static void PointerDown(GameObject target) => EventSystem.pending.Add((target, true));
+        // A press on a UI object is a touch of the screen too, as Input sees it.
+        public static void PointerDown(GameObject target)
+        {
+            EventSystem.pending.Add((target, true));
+            Input.Press();
+        }
         public static void PointerUp(GameObject target) => EventSystem.pending.Add((target, false));
 
         public static void SetFocus(bool focus)
@@ -248,6 +253,7 @@ namespace UnityEngine
         internal static void Sync(GameObject go)
         {
             if (suspended > 0 || go.destroyed) return;
+            Physics2D.Leave();
             bool active = go.activeInHierarchy;
             foreach (Component c in go.components.ToArray())
             {
@@ -504,6 +510,7 @@ namespace UnityEngine
             Physics2D.contacts.Clear();
             Resources.cache.Clear();
             PlayerPrefs.data = null;
+            Screen.SetResolution((int)Screen.PhysicalWidth, (int)Screen.PhysicalHeight, true);
         }
     }
 }

@@ -49,6 +49,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 if (go is T g) result.Add(g);
+                if (go.transform is T tr) result.Add(tr);
                 foreach (Component c in go.components) if (c is T t && !c.destroyed) result.Add(t);
             }
             return result.ToArray();

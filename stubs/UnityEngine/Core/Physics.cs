@@ -108,6 +108,17 @@ namespace UnityEngine
             foreach ((Collider2D a, Collider2D b) in before) if (!now.Contains((a, b))) Send(a, b, "OnTriggerExit2D");
         }
 
+        // A collider disabled, deactivated or destroyed leaves its contacts at once, while its object is still valid.
+        internal static void Leave()
+        {
+            foreach ((Collider2D a, Collider2D b) in new List<(Collider2D, Collider2D)>(contacts))
+            {
+                if ((!Live(a) || !Live(b)) && contacts.Remove((a, b))) Send(a, b, "OnTriggerExit2D");
+            }
+        }
+
+        private static bool Live(Collider2D c) => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy;
+
         private static void Send(Collider2D a, Collider2D b, string message)
         {
             Engine.SendToObject(a.gameObject, message, b);

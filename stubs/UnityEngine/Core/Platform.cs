@@ -96,6 +96,7 @@ namespace UnityEngine
         }
 
         internal static void Feed(KeyCode key) => fedKeys.Add(key);
+        internal static void Press() => fedClick = true;
 
         internal static void BeginFrame()
         {

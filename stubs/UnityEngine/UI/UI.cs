@@ -105,8 +105,16 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { m_Group?.toggles.Remove(this); m_Group = value; m_Group?.toggles.Add(this); }
+        }
+
+        // In a group, turning one on turns the others off first; the one on stays on when pressed.
         public bool isOn
         {
             get { return m_IsOn; }
@@ -114,14 +122,20 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
+                if (value && m_Group != null) foreach (Toggle other in m_Group.toggles.ToArray()) if (other != this) other.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (IsPressable()) isOn = !isOn;
+            if (IsPressable() && !(m_IsOn && m_Group != null)) isOn = !isOn;
         }
+    }
+
+    public class ToggleGroup : MonoBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
     }
 
     public class Slider : Selectable

@@ -49,6 +49,13 @@ namespace GartaNix.Tests
                     field.SetValue(null, null);
                 }
             }
+            // So do the plain singletons (the wrapper's online state, the chosen language) and the
+            // tracking instances, whose Init subscribes to the events cleared above.
+            foreach (Type type in new[] { typeof(ElraLix.Singleton<LoopWrapper>), typeof(ElraLix.Singleton<Localization>), typeof(TrackingMgr), typeof(TrackingData) })
+            {
+                type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            typeof(Coppa).GetField("s_compliant", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, LoopWrapper.COMPLIANT_TYPE.UNCHECKED);
         }
 
         public void Run(params string[] commands)

@@ -1,0 +1,252 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace GartaNix.Tests
+{
+    /// <summary>
+    /// Jobs 18-24 of PLAN.md (settings, main menu, tutorials, saving, sound, tracking, push
+    /// notifications) through the running game.
+    /// </summary>
+    [Collection("Engine")]
+    public class MenuJobTests
+    {
+        private static string[] Cheat(string command) => new[] { "type inputField " + command, "key Return" };
+
+        private static float Mixer(string name)
+        {
+            SoundMgr.Instance.currentMixer.GetFloat(name, out float db);
+            return db;
+        }
+
+        private static string[] Texts(string name) => Object.FindObjectsOfType<Text>().Where(t => t.name == name).Select(t => t.text).ToArray();
+
+        // Server answers arrive in real time: runs game time until the condition holds.
+        private static void Until(GameSession game, Func<bool> condition)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+            {
+                game.Run("wait 0.1");
+                Thread.Sleep(2);
+            }
+            Assert.True(condition());
+        }
+
+        private static GameObject Part<T>(string name) where T : Component => GameSession.Find<T>().transform.Find(name).gameObject;
+
+        // What the game and the stand-ins log while the commands run.
+        private static string Logged(GameSession game, params string[] commands)
+        {
+            TextWriter console = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                game.Run(commands);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
+        [Fact]
+        public void SettingsMuteSoundAndMusicSwitchLanguageAndShowCredits()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("click btnMainMenu", "click OpenSettings", "wait 1", "click btnSound", "click btnMusic", "click French", "click btnAbout", "wait 1");
+
+                Assert.Equal(-80f, Mixer("SFXVolume"));
+                Assert.Equal(-80f, Mixer("MusicVolume"));
+                Assert.Equal("Désactivé", GameSession.Text("txtSoundOnOff"));
+                Assert.Equal("Désactivé", GameSession.Text("txtMusicOnOff"));
+                Assert.Contains("Merci de défendre la ligne !\n", Texts("content(Clone)"));
+                Assert.Contains("Crédits\n", Texts("title(Clone)"));
+            }
+        }
+
+        [Fact]
+        public void LanguageAndMuteSurviveARestartAndALanguageWithoutATableFallsBackToEnglish()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("click OpenSettings", "wait 1", "click French", "click btnSound");
+                game.Restart();
+                game.Run("click OpenSettings", "wait 1");
+
+                Assert.Equal("Désactivé", GameSession.Text("txtSoundOnOff"));
+                Assert.Equal("Activé", GameSession.Text("txtMusicOnOff"));
+                Assert.Equal(-80f, Mixer("SFXVolume"));
+                Assert.True(Part<UISettingsPopup>("content/French").GetComponent<Toggle>().isOn);
+
+                game.Run("click German");
+                Assert.Equal("On", GameSession.Text("txtMusicOnOff"));
+                Assert.False(Part<UISettingsPopup>("content/French").GetComponent<Toggle>().isOn);
+            }
+        }
+
+        [Fact]
+        public void MainMenuShowsBadgesSignsInForTheLeaderboardOpensMoreGamesAndHides()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Until(game, () => GartaNix.LoopWrapper.Instance.IsOnline);
+                SpawnManager.Instance.CurrentWave = PrestigeManager.Instance.RequiredWave;
+                game.Run("click btnMainMenu", "wait 1");
+                Assert.True(Part<UIMainMenu>("Display").activeSelf);
+                Assert.True(Part<UIMainMenuNotification>("image").activeSelf);
+                Assert.True(Part<UIMainMenu>("btnMoreGame/_notificationIcon").activeSelf);
+
+                string log = Logged(game, "click btnLeaderboard/button", "wait 1", "click btnMoreGame/OnClick");
+                Assert.Contains("[Social stand-in] leaderboard", log);
+                Assert.Contains("[IGP stand-in] more games", log);
+                Assert.True(GartaNix.LoopWrapper.Instance.IsGameServiceLoggedIn());
+
+                game.Run("click btnClose", "wait 1.1");
+                Assert.False(Part<UIMainMenu>("Display").activeSelf);
+                Assert.True(Part<UIMainMenu>("btnMainMenu").activeSelf);
+
+                game.Run("key Escape", "click OnQuitBtnClicked");
+                Assert.True(EngineHost.QuitRequested);
+            }
+        }
+
+        [Fact]
+        public void UnpaidPurchaseAndEmptyRestoreLeaveAdsOnAndATestPaidPurchaseRemovesThem()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Until(game, () => GartaNix.LoopWrapper.Instance.IsConfigRefreshed());
+                string log = Logged(game, "wait 1", "click UINoAdsBtn", "click UIRestoreTransactionBtn", "wait 6");
+                Assert.Contains("[Billing stand-in] gartanix_remove_ads: not paid", log);
+                Assert.Contains("[Billing stand-in] restore: nothing to restore", log);
+                Assert.False(ProfileManager.Instance.userProfile.isRemovedAds);
+                Assert.True(Part<UIMainMenu>("boosterAdBtn/adIcon").activeSelf);
+
+                atlas.IAP.IAPManager.CompletePurchaseForTest("gartanix_remove_ads");
+                game.Run("wait 1");
+                Assert.True(ProfileManager.Instance.userProfile.isRemovedAds);
+                Assert.False(Part<UIMainMenu>("boosterAdBtn/adIcon").activeSelf);
+                Assert.Equal("Purchase successful. Ads are removed!", Part<PopupManager>("popupOK/Display/description").GetComponent<TMPro.TMP_Text>().text);
+            }
+        }
+
+        [Fact]
+        public void EscapeOpensTheQuitPopupAndASecondEscapeClosesIt()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("key Escape");
+                Assert.True(Part<UIQuitPopup>("panel").activeSelf);
+                game.Run("key Escape");
+                Assert.False(Part<UIQuitPopup>("panel").activeSelf);
+                Assert.False(EngineHost.QuitRequested);
+            }
+        }
+
+        [Fact]
+        public void TapTutorialShowsOnTheFirstWaveAndTheMissionTutorialUntilTheMainMenuOpens()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("wait 3");
+                Assert.True(Part<UITutoStep1Container>("uiTutoStep1").activeSelf);
+                SpawnManager.Instance.CurrentWave = 9;
+                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Run("wait 3");
+                Assert.False(Part<UITutoStep1Container>("uiTutoStep1").activeSelf);
+                Assert.True(Part<MissionTutorial>("tutorialDisplay").activeSelf);
+
+                game.Run("click btnMainMenu");
+                Assert.False(Part<MissionTutorial>("tutorialDisplay").activeSelf);
+                Assert.True(ProfileManager.Instance.userProfile.Tutos.SeenStep7);
+            }
+        }
+
+        [Fact]
+        public void ProfileSkillLabAndMissionsSurviveARestart()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run(Cheat("Add 1M coins"));
+                game.Run("click OnFirstBuy", "click btnDamage");
+                SkillLabManager.Instance.UpgradeSkill(SkillType.LASER);
+                game.Run(Cheat("WaveID +10"));
+                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Run("wait 5");
+                game.Run(Cheat("Complete Mission"));
+                game.Run("wait 1");
+                double coins = ProfileManager.Instance.userProfile.Currency;
+                MissionID mission = MissionManager.Instance.ActiveMissionID;
+                game.Restart();
+                game.Run("wait 3");
+
+                Assert.Equal(coins, ProfileManager.Instance.userProfile.Currency);
+                Assert.Equal(2, ProfileManager.Instance.userProfile.TowerProfiles[0].DamageLevel);
+                Assert.Equal(1, SkillLabManager.Instance.GetCurrentSkillLevel(SkillType.LASER));
+                Assert.Equal(mission, MissionManager.Instance.ActiveMissionID);
+                Assert.True(MissionManager.Instance.IsActiveMissionCompleted);
+            }
+        }
+
+        [Fact]
+        public void SoundEffectsPlayByIdOnPooledSourcesAndTheMusicSwitchesForBossWaves()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("click OpenSettings");
+                AudioClip open = SoundMgr.Instance.m_database.soundMappingList.Find(m => m.id == SoundDefine.ID.UI_POPUP_OPEN).data.GetClip();
+                Assert.Contains(SoundMgr.Instance.sfxAudioSrcChannel, c => c.audioSource.isPlaying && c.audioSource.clip == open);
+
+                MusicController music = GameSession.Find<MusicController>();
+                Assert.True(music.IsUsingNormalSong);
+                SpawnManager.Instance.CurrentWave = 3;
+                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Run("wait 4");
+                Assert.True(music.IsUsingBossSong);
+                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Run("wait 4");
+                Assert.True(music.IsUsingNormalSong);
+            }
+        }
+
+        [Fact]
+        public void TrackingEventsReachTheSdkWithTheirParameters()
+        {
+            using (GameSession game = new GameSession())
+            {
+                atlas.Glot.Event.Sent.Clear();
+                game.Run("click btnMainMenu");
+                game.Run(Cheat("Clear All Enemies And Win"));
+
+                atlas.Glot.Event button = atlas.Glot.Event.Sent.Single(e => e.Type == 339683);
+                Assert.Equal((int)TrackingEvents.TRACKING_BUTTON_NAME.TRACKING_BUTTON_NAME_MAIN_MENU, button.Parameters["button_name"]);
+                atlas.Glot.Event wave = atlas.Glot.Event.Sent.Single(e => e.Type == 51906);
+                Assert.Equal(111513, wave.Parameters["result"]);
+                Assert.Equal(1L, wave.Parameters["progress_index02"]);
+            }
+        }
+
+        [Fact]
+        public void LocalNotificationsAreScheduledOnPauseAndQuitAndCancelledOnResume()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("focus false");
+                Assert.Equal(4, atlas.OnlineLibsUtils.LocalNotifications.Count);
+                Assert.Contains(atlas.OnlineLibsUtils.LocalNotifications, n => n.subject == "Your vault is full");
+                game.Run("focus true");
+                Assert.Empty(atlas.OnlineLibsUtils.LocalNotifications);
+                game.Run("quit");
+                Assert.Equal(4, atlas.OnlineLibsUtils.LocalNotifications.Count);
+            }
+        }
+    }
+}

@@ -1,0 +1,294 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Linq;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Rendering;
+using Xunit;
+
+namespace GartaNix.Tests
+{
+    /// <summary>
+    /// Jobs 25-30 (age gate and consent, rate prompt, new-version check, CRM, debug console,
+    /// graphics profile) through the Player's scenes and commands.
+    /// </summary>
+    [Collection("Engine")]
+    public class ServiceJobTests
+    {
+        /// <summary>Whether the child panel of the scene's T shows.</summary>
+        private static bool Shown<T>(string child) where T : Component
+        {
+            return GameSession.Find<T>().transform.Find(child).gameObject.activeInHierarchy;
+        }
+
+        /// <summary>Types each command into the debug console and sends it.</summary>
+        private static void Cheat(GameSession game, params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                game.Run("type inputField " + command, "key Return");
+            }
+        }
+
+        /// <summary>
+        /// Plays game time until the condition holds; the stand-in server answers in real time.
+        /// </summary>
+        private static void Until(GameSession game, Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+            {
+                game.Run("wait 0.1");
+                Thread.Sleep(10);
+            }
+            Assert.True(condition());
+        }
+
+        private static bool RemoteConfigApplied() => CromManager.Instance.CRM_Version["Version"]["Value"].AsInt == 323;
+
+        /// <summary>What the game and the stand-ins log while the commands run.</summary>
+        private static string Logged(GameSession game, params string[] commands)
+        {
+            TextWriter console = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                game.Run(commands);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
+        }
+
+        [Fact]
+        public void AgeGateAndConsentAreAnsweredOnce()
+        {
+            using (GameSession game = new GameSession(false))
+            {
+                Assert.True(Shown<MenuAgeGate>("display") && Shown<ConsentPopUp>("Display"));
+                Assert.Equal(0f, Time.timeScale);
+
+                game.Run("type inputAge 25", "click genderMale", "click buttonAccept", "click Accept", "wait 1");
+                Assert.False(Shown<MenuAgeGate>("display") || Shown<ConsentPopUp>("Display"));
+                Assert.Equal(1f, Time.timeScale);
+
+                game.Restart();
+                Assert.False(Shown<MenuAgeGate>("display") || Shown<ConsentPopUp>("Display"));
+            }
+        }
+
+        [Fact]
+        public void EmptyInvalidOrGenderlessAnswersDoNotPassTheAgeGate()
+        {
+            using (GameSession game = new GameSession(false))
+            {
+                // Empty; not a number (male chosen); zero; an age but the male toggle clicked off again.
+                foreach (string[] answer in new[] { new[] { "click buttonAccept" }, new[] { "type inputAge abc", "click genderMale", "click buttonAccept" },
+                    new[] { "type inputAge 0", "click buttonAccept" }, new[] { "type inputAge 25", "click genderMale", "click buttonAccept" } })
+                {
+                    game.Run(answer);
+                    Assert.True(Shown<MenuAgeGate>("display"), string.Join(", ", answer));
+                    Assert.Equal("Please enter your age and gender.", GameSession.Text("description"));
+                    game.Run("click OnYesClick");
+                }
+            }
+        }
+
+        [Fact]
+        public void UnderAgeAnswerBlocksTheGameAlsoAfterRestart()
+        {
+            using (GameSession game = new GameSession(false))
+            {
+                game.Run("type inputAge 8", "click genderFemale", "click buttonAccept", "wait 1");
+                Assert.True(Shown<MenuAgeGate>("display/underAge"));
+                Assert.False(Shown<MenuAgeGate>("display/buttonAccept"));
+
+                game.Restart();
+                Assert.True(Shown<MenuAgeGate>("display/underAge"));
+                Assert.False(Shown<MenuAgeGate>("display/buttonAccept"));
+                Assert.Equal("8", UnityEngine.Object.FindObjectsOfType<TMP_InputField>().First(f => f.name == "inputAge").text);
+                Assert.Equal(0f, Time.timeScale);
+            }
+        }
+
+        [Fact]
+        public void RatePromptShowsAtTheRemoteIntervalAndNotAfterRating()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Until(game, RemoteConfigApplied);
+                // The remote RateGame section (start 8, loop 4) shows it on wave index 11.
+                Cheat(game, "WaveID +10", "Clear All Enemies And Win");
+                Assert.False(Shown<RateGamePopup>("Display"));
+                Cheat(game, "Clear All Enemies And Win");
+                Assert.True(Shown<RateGamePopup>("Display"));
+
+                Assert.Contains("[Browser stand-in] open game review", Logged(game, "click OnOKPressed"));
+                Cheat(game, "Jump to Boss Wave", "Clear All Enemies And Win");
+                Assert.Equal(20, SpawnManager.Instance.CurrentWave);
+                Assert.False(Shown<RateGamePopup>("Display"));
+            }
+        }
+
+        [Fact]
+        public void DeniedRatePromptComesBackAtEachIntervalPastTheDenialLimit()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Until(game, RemoteConfigApplied);
+                // Denied on wave index 11, 19 and 39: the code counts no denials (maxDeniedTimes 2).
+                foreach (string[] toNext in new[] { new[] { "WaveID +10", "Clear All Enemies And Win" }, new[] { "Jump to Boss Wave" }, new[] { "WaveID +10", "Jump to Boss Wave" } })
+                {
+                    Cheat(game, toNext);
+                    Cheat(game, "Clear All Enemies And Win");
+                    Assert.True(Shown<RateGamePopup>("Display"), SpawnManager.Instance.CurrentWave.ToString());
+                    game.Run("click OnDeniedPressed");
+                    Assert.False(Shown<RateGamePopup>("Display"));
+                }
+            }
+        }
+
+        [Fact]
+        public void OptionalUpdatePopupShowsTheServerMessageAndOpensTheUpdatePage()
+        {
+            using (GameSession game = new GameSession())
+            {
+                // The shipped 2.7.4 is older than the server's latest 2.8.0: an optional update.
+                Until(game, () => Shown<PopupManager>("popupQuestion/Display") && LoopWrapper.Instance.IsOnline);
+                Assert.Equal("Version 2.8.0 is out, with new bosses and better rewards. Update now!", GameSession.Text("description"));
+
+                Assert.Contains("[Browser stand-in] open game update", Logged(game, "click OnYesClick"));
+                Assert.False(Shown<PopupManager>("popupQuestion/Display") || Shown<PopupManager>("popupOK/Display"));
+            }
+        }
+
+        [Fact]
+        public void RequiredUpdatePopupComesBackAfterUpdate()
+        {
+            using (GameSession game = new GameSession())
+            {
+                atlas.GameConfig config = LoopWrapper.Instance.GetLoopConfig();
+                string shipped = config.version;
+                config.version = "2.6.0";
+                try
+                {
+                    Until(game, () => Shown<PopupManager>("popupOK/Display"));
+
+                    Assert.Contains("[Browser stand-in] open game update", Logged(game, "click OnYesClick"));
+                    Assert.True(Shown<PopupManager>("popupOK/Display"));
+                    Assert.Contains("2.8.0 is out", GameSession.Text("description"));
+                }
+                finally
+                {
+                    config.version = shipped;
+                }
+            }
+        }
+
+        [Fact]
+        public void RemoteConfigIsAppliedAndTheRemoveAdsCrmPopupLeadsToAnUnpaidPurchase()
+        {
+            using (GameSession game = new GameSession())
+            {
+                // The store's items come after the remote config.
+                Until(game, () => RemoteConfigApplied() && typeof(IapManager).GetField("iapItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(IapManager.Instance) != null);
+
+                // Completing wave index 12 triggers the remove-ads pop-up; the stand-in answers it with the pack.
+                Cheat(game, "WaveID +10", "Clear All Enemies And Win", "Clear All Enemies And Win");
+                string log = Logged(game, "type inputField Clear All Enemies And Win", "key Return", "wait 1");
+                Assert.Contains("pop-up enter_section_remove_ads_popups answered buy:gartanix_remove_ads", log);
+                Assert.Contains("[Billing stand-in] gartanix_remove_ads: not paid", log);
+                Assert.False(ProfileManager.Instance.userProfile.isRemovedAds);
+                Assert.True(GameSession.Active("UINoAdsBtn"));
+            }
+        }
+
+        [Fact]
+        public void DebugConsoleRunsTypedCommandsButtonsAndAutoPlay()
+        {
+            using (GameSession game = new GameSession())
+            {
+                double coins = GameManager.Instance.RealCurrency;
+                Cheat(game, "Add 1M");
+                Assert.Equal(coins + 1000000d, GameManager.Instance.RealCurrency);
+
+                game.Run("click listCmdButton", "click Jump to Boss Wave Cmd");
+                Assert.Equal(9, SpawnManager.Instance.CurrentWave);
+
+                Cheat(game, "Auto Play");
+                game.Run("wait 5");
+                Assert.Equal(4, TowerManager.Instance.GetTowers().Count(t => t.TotalLevel > 0));
+                Assert.True(GameManager.Instance.RealCurrency < coins + 1000000d);
+            }
+        }
+
+        [Fact]
+        public void UnmatchedCommandChangesNothing()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Cheat(game, "nonsense");
+                Assert.Contains("Unrecognized command: nonsense", GameSession.Text("consoleText"));
+                Assert.Equal(0d, GameManager.Instance.RealCurrency);
+                Assert.Equal(0, SpawnManager.Instance.CurrentWave);
+            }
+        }
+
+        [Fact]
+        public void FakeAdsShowTheirOwnPanelAndDeliverTheReward()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Until(game, () => LoopWrapper.Instance.IsOnline);
+                Cheat(game, "Fake Ads");
+                game.Run("click boosterAdBtn/button", "wait 1.5");
+                Assert.True(Shown<FakeAdsView>("_display"));
+                Assert.Equal(0f, Time.timeScale);
+
+                game.Run("click OnCloseAds");
+                Assert.False(Shown<FakeAdsView>("_display"));
+                Assert.True(GameManager.Instance.IsInBoostAdEffect);
+                Assert.Equal(1f, Time.timeScale);
+            }
+        }
+
+        [Fact]
+        public void GraphicsProfileChoosesQualityRenderScaleAndFrameRateAtStart()
+        {
+            using (GameSession game = new GameSession())
+            {
+                Assert.Equal(GraphicProfiler.QualityLevel.HIGH, GraphicProfiler.GetQualityLevel());
+                // 326 pixels an inch at most on this 420 dpi screen.
+                Assert.Equal(838, Screen.width);
+                Assert.Equal(SystemInfo.processorCount >= 8 && SystemInfo.systemMemorySize >= 3000 ? 60 : 30, Application.targetFrameRate);
+            }
+        }
+
+        [Fact]
+        public void LowTierDeviceGetsLowQualityUnlessACachedOverrideSaysOtherwise()
+        {
+            Graphics.activeTier = GraphicsTier.Tier1;
+            try
+            {
+                using (GameSession game = new GameSession())
+                {
+                    Assert.Equal(GraphicProfiler.QualityLevel.LOW, GraphicProfiler.GetQualityLevel());
+                    Assert.Equal(504, Screen.width);
+
+                    PlayerPrefs.SetInt("OverrideGraphicProfile", (int)GraphicProfiler.QualityLevel.HIGH);
+                    game.Restart();
+                    Assert.Equal(GraphicProfiler.QualityLevel.HIGH, GraphicProfiler.GetQualityLevel());
+                    Assert.Equal(838, Screen.width);
+                }
+            }
+            finally
+            {
+                Graphics.activeTier = GraphicsTier.Tier3;
+            }
+        }
+    }
+}
