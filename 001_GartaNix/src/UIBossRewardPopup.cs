@@ -1,92 +1,18 @@
+using System.Collections;
 using GartaNix;
-using TMPro;
-using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// Popup for the reward of a killed boss. OK pays it; the ad button doubles it first, once. Players
-/// who removed ads get no x2 offer.
+/// Popup for the reward of a killed boss, doubled once through its ad.
 /// </summary>
-public class UIBossRewardPopup : MonoBehaviour
+public class UIBossRewardPopup : UIDoubleRewardPopup
 {
-    [SerializeField] private TextMeshProUGUI rewardText;
-    [SerializeField] private Button btnDoubleReward;
+    protected override AdsLocation DoubleRewardLocation => AdsLocation.ENTER_SECTION_DOUBLE_BOSS_REWARD;
 
-    private double reward;
-    private bool isDoubled;
-
-    private void OnEnable()
-    {
-        // Subscribed only while shown, so an ad for this location finishing later changes nothing.
-        GameEvents.ON_IV_FINISHED += OnWatchAdComplete;
-        StartCoroutine(ActionPhaseAdsManager.Instance.CheckDoubleBossIV());
-    }
-
-    private void OnDisable()
-    {
-        GameEvents.ON_IV_FINISHED -= OnWatchAdComplete;
-        StopAllCoroutines();
-    }
-
-    private void Update()
-    {
-        if (btnDoubleReward.gameObject.activeSelf)
-        {
-            btnDoubleReward.interactable = PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_DOUBLE_BOSS_REWARD);
-        }
-    }
+    protected override IEnumerator CheckDoubleRewardIV() => ActionPhaseAdsManager.Instance.CheckDoubleBossIV();
 
     public void Open(double reward)
     {
         Utility.Log("[UIBossRewardPopup] Open() reward:" + reward);
-        this.reward = reward;
-        isDoubled = false;
-        rewardText.text = LargeNumberDisplayer.NumberToString(reward);
-        btnDoubleReward.gameObject.SetActive(!ProfileManager.Instance.userProfile.isRemovedAds && Singleton<LoopWrapper>.Instance.IsOnline);
-        gameObject.SetActive(true);
-        SoundMgr.Instance.PlaySFX(SoundDefine.ID.UI_POPUP_OPEN);
-    }
-
-    public void OnOkBtnClicked()
-    {
-        GameManager.Instance.UpdateWithReward(reward, true);
-        CoinVFX.Instance.CreateCoinVfx();
-        SoundMgr.Instance.PlaySFX(SoundDefine.ID.UI_REWARD_COLLECT);
-        TrackingGameEvents.ON_CURRENCY_ITEM_INCOME.Raise(reward, TrackingEvents.TRACKING_ITEM_NAME.UNDEFINED,
-            isDoubled ? TrackingEvents.TRACKING_INCOME_SOURCE.TRACKING_INCOME_SOURCE_AD_REWARD : TrackingEvents.TRACKING_INCOME_SOURCE.TRACKING_INCOME_SOURCE_FREE_REWARD);
-        reward = 0;
-        gameObject.SetActive(false);
-    }
-
-    public void OnWatchAdBtnClicked()
-    {
-        if (!Singleton<LoopWrapper>.Instance.IsOnline)
-        {
-            GameEvents.ON_SHOW_NO_INTERNET_POPUP.Raise();
-            return;
-        }
-
-        GameEvents.ON_CONFIRM_SHOW_IV.Raise(AdsLocation.ENTER_SECTION_DOUBLE_BOSS_REWARD);
-    }
-
-    /// <summary>
-    /// Runs for every finished ad, so it filters by location. The ad button goes away either way.
-    /// </summary>
-    private void OnWatchAdComplete(AdsLocation adsLocation, bool shouldDeliverReward)
-    {
-        if (adsLocation != AdsLocation.ENTER_SECTION_DOUBLE_BOSS_REWARD)
-        {
-            return;
-        }
-
-        if (shouldDeliverReward)
-        {
-            // Doubled in place; the player still presses OK to collect it.
-            reward *= 2;
-            isDoubled = true;
-            rewardText.text = LargeNumberDisplayer.NumberToString(reward);
-        }
-
-        btnDoubleReward.gameObject.SetActive(false);
+        Show(reward, false);
     }
 }
