@@ -26,23 +26,6 @@ namespace GartaNix.Tests
         private static Enemy[] Walkers => Object.FindObjectsOfType<Enemy>()
             .Where(e => e.State == EnemyState.MOVING && !(e is BossBoomBomb || e is BossHealedHealer || e is CarePackageItem)).ToArray();
 
-        private static void Cheat(GameSession game, params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                game.Run("type inputField " + command, "key Return");
-            }
-        }
-
-        // Waits in steps of a tenth of a second until done, at most that many seconds.
-        private static void Until(GameSession game, Func<bool> done, float seconds = 30f)
-        {
-            for (float t = 0f; t < seconds && !done(); t += 0.1f)
-            {
-                game.Run("wait 0.1");
-            }
-        }
-
         // The wrapper starts and goes online once the federation server on loopback has answered, in real time.
         private static void Online(GameSession game)
         {
@@ -57,7 +40,7 @@ namespace GartaNix.Tests
         private static T Boss<T>(GameSession game, long wave) where T : Boss
         {
             SpawnManager.Instance.TeleportToWave(wave);
-            Until(game, () => GameSession.Find<T>() != null);
+            game.Until(() => GameSession.Find<T>() != null);
             return GameSession.Find<T>();
         }
 
@@ -65,7 +48,7 @@ namespace GartaNix.Tests
         // the line for the few moves that follow.
         private static void Standing(GameSession game)
         {
-            Until(game, () => GameManager.Instance.State == GameManager.GameState.PLAYING && Walkers.Length > 0
+            game.Until(() => GameManager.Instance.State == GameManager.GameState.PLAYING && Walkers.Length > 0
                 && Object.FindObjectsOfType<Enemy>().All(e => e.transform.position.y > -1.5f));
         }
 
@@ -103,8 +86,8 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Cheat(game, "WaveID +10", "WaveID +10");
-                Until(game, () => Enemies.Length > 0);
+                game.Cheat("WaveID +10", "WaveID +10");
+                game.Until(() => Enemies.Length > 0);
                 Assert.Equal(new[] { 1, 2, 3, 4 }, Enemies.Select(e => e.Tier).Distinct().OrderBy(t => t));
                 Assert.Equal("Wave 21", GameSession.Text("txtIncomingWave"));
                 Enemy first = Enemies[0];
@@ -113,13 +96,13 @@ namespace GartaNix.Tests
                 Assert.True(first.transform.position.y < y);
 
                 Slider bar = GameSession.Find<UIWavePanel>().GetComponentInChildren<Slider>();
-                Cheat(game, "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
-                Until(game, () => bar.value > 0f);
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
+                game.Until(() => bar.value > 0f);
                 Assert.True(bar.value < 1f);
-                Until(game, () => SpawnManager.Instance.CurrentWave == 21);
+                game.Until(() => SpawnManager.Instance.CurrentWave == 21);
                 Assert.Equal("Wave 21 completed", GameSession.Text("txtIncomingWave"));
                 Assert.Equal(1f, bar.value, 3);
-                Until(game, () => GameSession.Text("txtCurrentWave") == "22");
+                game.Until(() => GameSession.Text("txtCurrentWave") == "22");
                 Assert.Equal("Wave 22", GameSession.Text("txtIncomingWave"));
                 Assert.Equal(0f, bar.value);
             }
@@ -133,8 +116,8 @@ namespace GartaNix.Tests
                 game.Run("click OnFirstBuy");
                 Assert.Equal(2, Tower0.TotalLevel);
                 Assert.True(GameSession.Active("panelUpgrade"));
-                Until(game, () => GameSession.Find<Bullet>() != null);
-                Until(game, () => TrackingData.GetInstance().towerKill > 0);
+                game.Until(() => GameSession.Find<Bullet>() != null);
+                game.Until(() => TrackingData.GetInstance().towerKill > 0);
                 Assert.True(Coins > 0);
                 Assert.Equal(LargeNumberDisplayer.NumberToString(GameManager.Instance.VisualCurrency), GameSession.Text("rewardsText"));
             }
@@ -148,7 +131,7 @@ namespace GartaNix.Tests
                 game.Run("click OnFirstBuy");
                 Button damage = GameSession.Find<UIUpgradePanel>().GetComponentsInChildren<Button>().First(b => b.name == "btnDamage");
                 Assert.False(damage.interactable);
-                Cheat(game, "Add 1K coins");
+                game.Cheat("Add 1K coins");
                 Assert.True(damage.interactable);
                 double cost = Tower0.UpgradeDamageCost + Tower0.UpgradeSpeedCost;
                 game.Run("click btnDamage", "click btnSpeed");
@@ -163,9 +146,9 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Cheat(game, "WaveID +10");
+                game.Cheat("WaveID +10");
                 // Rockets go for enemies that have come into view (below y 4.5).
-                Until(game, () => Enemies.Count(e => e.transform.position.y < 4f) > 4);
+                game.Until(() => Enemies.Count(e => e.transform.position.y < 4f) > 4);
                 game.Run("tap 540 1200");
                 Assert.Single(Object.FindObjectsOfType<TapRocket>());
                 Slider meter = GameSession.Find<UITapCounter>().GetComponentInChildren<Slider>();
@@ -176,7 +159,7 @@ namespace GartaNix.Tests
                 }
                 Assert.Equal(1f, meter.value);
                 game.Run("wait 1");
-                Until(game, () => Enemies.Count(e => e.transform.position.y < 4f) > 4);
+                game.Until(() => Enemies.Count(e => e.transform.position.y < 4f) > 4);
                 game.Run("tap 540 1200");
                 Assert.Equal(4, Object.FindObjectsOfType<TapRocket>().Length);
                 Assert.Equal(0f, meter.value);
@@ -189,7 +172,7 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 // The first wave is out, so that its launch comes after no jump.
-                Until(game, () => Enemies.Length > 0);
+                game.Until(() => Enemies.Length > 0);
                 Boss<BossSimple>(game, 4);
                 game.Run("tap 540 1200", "wait 1");
                 Assert.NotEmpty(Enemies);
@@ -199,7 +182,7 @@ namespace GartaNix.Tests
 
                 BossHealed healed = Boss<BossHealed>(game, 24);
                 game.Run("tap 540 1200");
-                Until(game, () => GameSession.Find<BossHealedHealer>() != null, 2f);
+                game.Until(() => GameSession.Find<BossHealedHealer>() != null, 2f);
                 Assert.Equal(3, Object.FindObjectsOfType<BossHealedHealer>().Length);
                 Assert.True(healed.CurrentLife < healed.OriginalLife);
                 game.Run("wait 1");
@@ -209,12 +192,12 @@ namespace GartaNix.Tests
                 game.Run("wait 2.5");
                 Assert.Equal(6, Object.FindObjectsOfType<BossBoomBomb>().Count(b => b.transform.parent == boom.transform));
 
-                Cheat(game, "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
                 Boss<BossCloned>(game, 14);
-                Until(game, () => GameSession.Find<BossClonedFake>() != null, 5f);
+                game.Until(() => GameSession.Find<BossClonedFake>() != null, 5f);
                 Assert.Equal(2, Object.FindObjectsOfType<BossClonedFake>().Length);
                 double reward = TowerManager.Instance.HighestUpgradeCost * 3;
-                Until(game, () => GameSession.Active("popupBoss"));
+                game.Until(() => GameSession.Active("popupBoss"));
                 Assert.Equal(LargeNumberDisplayer.NumberToString(reward), GameSession.Text("rewardText"));
                 double before = Coins;
                 game.Run("click popupBoss/OnOkBtnClicked");
@@ -227,11 +210,11 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Cheat(game, "WaveID +10");
+                game.Cheat("WaveID +10");
                 Online(game);
-                Until(game, () => Enemies.Length > 0);
+                game.Until(() => Enemies.Length > 0);
                 int count = Enemies.Length;
-                Until(game, () => GameSession.Active("btnReviveNormal"));
+                game.Until(() => GameSession.Active("btnReviveNormal"));
                 Assert.Equal(GameManager.GameState.WAVE_OVER, GameManager.Instance.State);
                 Assert.Empty(Enemies);
                 Assert.Equal("0%", GameSession.Text("txtCurrentPercent"));
@@ -239,16 +222,16 @@ namespace GartaNix.Tests
                 Assert.Equal(count, Enemies.Length);
                 Assert.Equal(1, ProfileManager.Instance.userProfile.Stats.ReviveUsed);
 
-                Until(game, () => GameSession.Text("txtIncomingWave") == "Wave 11 failed");
-                Until(game, () => GameSession.Text("txtIncomingWave") == "Restarting wave 11");
+                game.Until(() => GameSession.Text("txtIncomingWave") == "Wave 11 failed");
+                game.Until(() => GameSession.Text("txtIncomingWave") == "Restarting wave 11");
                 Assert.False(GameSession.Active("btnReviveNormal"));
 
-                Cheat(game, "No Ads Flow");
-                Until(game, () => GameSession.Active("btnReviveRemovedAds"));
+                game.Cheat("No Ads Flow");
+                game.Until(() => GameSession.Active("btnReviveRemovedAds"));
                 game.Run("wait 0.1");
                 Button pay = GameSession.Find<UIRevivePopup>().GetComponentsInChildren<Button>().First(b => b.name == "btnReviveRemovedAds");
                 Assert.False(pay.interactable);
-                Cheat(game, "Add 1K coins");
+                game.Cheat("Add 1K coins");
                 double cost = double.Parse(GameSession.Text("txtCost"));
                 game.Run("click btnReviveRemovedAds", "wait 2");
                 Assert.Equal(1000 - cost, Coins, 0);
@@ -262,7 +245,7 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 game.Run("click OnFirstBuy", "click OnFirstBuy");
-                Cheat(game, "Unlock All Skills");
+                game.Cheat("Unlock All Skills");
                 Choose(game, "Tower1", SkillType.LASER);
                 Choose(game, "Tower0", SkillType.LASER);
                 TowerSkillController skills = Tower0.GetTowerSkillController(), other = TowerManager.Instance.GetTowers()[1].GetTowerSkillController();
@@ -293,7 +276,7 @@ namespace GartaNix.Tests
                     Standing(game);
                     Choose(game, "Tower0", skill);
                     // Back to the first wave, so that no boss comes.
-                    Cheat(game, "Reload All Skills", "WaveID -10");
+                    game.Cheat("Reload All Skills", "WaveID -10");
                     if (skill == SkillType.RELOAD)
                     {
                         game.Run("hold Tower1/tower_skill_btn 0.04");
@@ -323,16 +306,16 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Cheat(game, "WaveID +10");
+                game.Cheat("WaveID +10");
                 Online(game);
-                Until(game, () => PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_REVIVE));
-                Until(game, () => GameManager.Instance.State == GameManager.GameState.WAVE_OVER);
+                game.Until(() => PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_REVIVE));
+                game.Until(() => GameManager.Instance.State == GameManager.GameState.WAVE_OVER);
                 string location = PointcutTrigger.GetLocationString(AdsLocation.ENTER_SECTION_REVIVE);
                 LoopWrapper.Instance.OnAdCheckAdAvailable(atlas.AdsManager.AdType.INCENTIVISED, atlas.AdsManager.AvailabilityStatus.NOT_AVAILABLE, location);
                 game.Run("wait 1.1");
                 Assert.Equal("Wave 11 failed", GameSession.Text("txtIncomingWave"));
                 Assert.False(GameSession.Active("btnReviveNormal"));
-                Until(game, () => GameSession.Text("txtIncomingWave") == "Restarting wave 11");
+                game.Until(() => GameSession.Text("txtIncomingWave") == "Restarting wave 11");
             }
         }
 

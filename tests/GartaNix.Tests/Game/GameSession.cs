@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,6 +65,46 @@ namespace GartaNix.Tests
             {
                 Player.Run(command);
             }
+        }
+
+        /// <summary>Types each command into the debug console and sends it.</summary>
+        public void Cheat(params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                Run("type inputField " + command, "key Return");
+            }
+        }
+
+        /// <summary>
+        /// Plays game time in tenths of a second, at most that many seconds, until the condition holds;
+        /// the stand-in server answers in real time.
+        /// </summary>
+        public void Until(Func<bool> condition, float seconds = 50f)
+        {
+            for (float t = 0f; t < seconds && !condition(); t += 0.1f)
+            {
+                Run("wait 0.1");
+                Thread.Sleep(10);
+            }
+            Assert.True(condition());
+        }
+
+        /// <summary>What the game and the stand-ins log while the commands run.</summary>
+        public string Logged(params string[] commands)
+        {
+            TextWriter console = Console.Out;
+            StringWriter log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                Run(commands);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
         }
 
         /// <summary>Quits (OnApplicationQuit everywhere) and starts again on the same data.</summary>

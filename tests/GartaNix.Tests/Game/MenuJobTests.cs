@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,8 +14,6 @@ namespace GartaNix.Tests
     [Collection("Engine")]
     public class MenuJobTests
     {
-        private static string[] Cheat(string command) => new[] { "type inputField " + command, "key Return" };
-
         private static float Mixer(string name)
         {
             SoundMgr.Instance.currentMixer.GetFloat(name, out float db);
@@ -26,35 +22,7 @@ namespace GartaNix.Tests
 
         private static string[] Texts(string name) => Object.FindObjectsOfType<Text>().Where(t => t.name == name).Select(t => t.text).ToArray();
 
-        // Server answers arrive in real time: runs game time until the condition holds.
-        private static void Until(GameSession game, Func<bool> condition)
-        {
-            for (int i = 0; i < 500 && !condition(); i++)
-            {
-                game.Run("wait 0.1");
-                Thread.Sleep(2);
-            }
-            Assert.True(condition());
-        }
-
         private static GameObject Part<T>(string name) where T : Component => GameSession.Find<T>().transform.Find(name).gameObject;
-
-        // What the game and the stand-ins log while the commands run.
-        private static string Logged(GameSession game, params string[] commands)
-        {
-            TextWriter console = Console.Out;
-            StringWriter log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                game.Run(commands);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return log.ToString();
-        }
 
         [Fact]
         public void SettingsMuteSoundAndMusicSwitchLanguageAndShowCredits()
@@ -97,14 +65,14 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Until(game, () => GartaNix.LoopWrapper.Instance.IsOnline);
+                game.Until(() => GartaNix.LoopWrapper.Instance.IsOnline);
                 SpawnManager.Instance.CurrentWave = PrestigeManager.Instance.RequiredWave;
                 game.Run("click btnMainMenu", "wait 1");
                 Assert.True(Part<UIMainMenu>("Display").activeSelf);
                 Assert.True(Part<UIMainMenuNotification>("image").activeSelf);
                 Assert.True(Part<UIMainMenu>("btnMoreGame/_notificationIcon").activeSelf);
 
-                string log = Logged(game, "click btnLeaderboard/button", "wait 1", "click btnMoreGame/OnClick");
+                string log = game.Logged("click btnLeaderboard/button", "wait 1", "click btnMoreGame/OnClick");
                 Assert.Contains("[Social stand-in] leaderboard", log);
                 Assert.Contains("[IGP stand-in] more games", log);
                 Assert.True(GartaNix.LoopWrapper.Instance.IsGameServiceLoggedIn());
@@ -123,8 +91,8 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Until(game, () => GartaNix.LoopWrapper.Instance.IsConfigRefreshed());
-                string log = Logged(game, "wait 1", "click UINoAdsBtn", "click UIRestoreTransactionBtn", "wait 6");
+                game.Until(() => GartaNix.LoopWrapper.Instance.IsConfigRefreshed());
+                string log = game.Logged("wait 1", "click UINoAdsBtn", "click UIRestoreTransactionBtn", "wait 6");
                 Assert.Contains("[Billing stand-in] gartanix_remove_ads: not paid", log);
                 Assert.Contains("[Billing stand-in] restore: nothing to restore", log);
                 Assert.False(ProfileManager.Instance.userProfile.isRemovedAds);
@@ -159,7 +127,7 @@ namespace GartaNix.Tests
                 game.Run("wait 3");
                 Assert.True(Part<UITutoStep1Container>("uiTutoStep1").activeSelf);
                 SpawnManager.Instance.CurrentWave = 9;
-                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Cheat("Clear All Enemies And Win");
                 game.Run("wait 3");
                 Assert.False(Part<UITutoStep1Container>("uiTutoStep1").activeSelf);
                 Assert.True(Part<MissionTutorial>("tutorialDisplay").activeSelf);
@@ -175,13 +143,13 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                game.Run(Cheat("Add 1M coins"));
+                game.Cheat("Add 1M coins");
                 game.Run("click OnFirstBuy", "click btnDamage");
                 SkillLabManager.Instance.UpgradeSkill(SkillType.LASER);
-                game.Run(Cheat("WaveID +10"));
-                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Cheat("WaveID +10");
+                game.Cheat("Clear All Enemies And Win");
                 game.Run("wait 5");
-                game.Run(Cheat("Complete Mission"));
+                game.Cheat("Complete Mission");
                 game.Run("wait 1");
                 double coins = ProfileManager.Instance.userProfile.Currency;
                 MissionID mission = MissionManager.Instance.ActiveMissionID;
@@ -208,10 +176,10 @@ namespace GartaNix.Tests
                 MusicController music = GameSession.Find<MusicController>();
                 Assert.True(music.IsUsingNormalSong);
                 SpawnManager.Instance.CurrentWave = 3;
-                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Cheat("Clear All Enemies And Win");
                 game.Run("wait 4");
                 Assert.True(music.IsUsingBossSong);
-                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Cheat("Clear All Enemies And Win");
                 game.Run("wait 4");
                 Assert.True(music.IsUsingNormalSong);
             }
@@ -224,7 +192,7 @@ namespace GartaNix.Tests
             {
                 atlas.Glot.Event.Sent.Clear();
                 game.Run("click btnMainMenu");
-                game.Run(Cheat("Clear All Enemies And Win"));
+                game.Cheat("Clear All Enemies And Win");
 
                 atlas.Glot.Event button = atlas.Glot.Event.Sent.Single(e => e.Type == 339683);
                 Assert.Equal((int)TrackingEvents.TRACKING_BUTTON_NAME.TRACKING_BUTTON_NAME_MAIN_MENU, button.Parameters["button_name"]);

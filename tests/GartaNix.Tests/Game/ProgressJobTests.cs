@@ -22,14 +22,6 @@ namespace GartaNix.Tests
         // At least that many coins were paid since then (sums of doubles, so within rounding).
         private static void Paid(double before, double amount) => Assert.True(Coins - before >= amount * (1 - 1e-9));
 
-        private static void Cheat(GameSession game, params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                game.Run("type inputField " + command, "key Return");
-            }
-        }
-
         // The active button, object or text whose path ends with that one.
         private static Button Button(string path) => Object.FindObjectsOfType<Button>().FirstOrDefault(b => Path(b.transform).EndsWith("/" + path));
 
@@ -42,16 +34,6 @@ namespace GartaNix.Tests
         private static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
-
-        // Plays up to twenty seconds until the condition holds.
-        private static void WaitFor(GameSession game, Func<bool> condition)
-        {
-            for (int i = 0; i < 80 && !condition(); i++)
-            {
-                game.Run("wait 0.25");
-            }
-            Assert.True(condition());
         }
 
         // Online once the loopback server has answered the wrapper's probe (asked again, as on a
@@ -83,7 +65,7 @@ namespace GartaNix.Tests
                 game.Run("click OnFirstBuy");
                 Assert.False(Button("UISkillLabBtn/button").interactable);
 
-                Cheat(game, "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "Add 1K coins");
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "Add 1K coins");
                 game.Run("click btnMainMenu", "click UISkillLabBtn/button", "wait 0.1");
                 double before = Coins;
                 game.Run("click btnUpgrade", "wait 0.1");
@@ -107,7 +89,7 @@ namespace GartaNix.Tests
                 foreach (CarePackageType kind in new[] { CarePackageType.COINS, CarePackageType.CRITIC_TAP, CarePackageType.EXPLOSION, CarePackageType.BOOSTER, CarePackageType.FREEZE })
                 {
                     config.chances = new[] { new CarePackageConfig.PackageChance { Type = kind, Weight = 1 } };
-                    Cheat(game, "Reduce Care Package Time");
+                    game.Cheat("Reduce Care Package Time");
                     game.Run("wait 2");
                     CarePackageItem item = GameSession.Find<CarePackageItem>();
                     Vector3 start = item.transform.position;
@@ -140,7 +122,7 @@ namespace GartaNix.Tests
                 Assert.False(Button("btnConfirm").interactable);
                 Assert.EndsWith(" 50", GameSession.Text("txtRequiredWave"));
 
-                Cheat(game, "WaveID +10", "WaveID +10", "WaveID +10", "WaveID +10", "WaveID +10", "Add 1K coins");
+                game.Cheat("WaveID +10", "WaveID +10", "WaveID +10", "WaveID +10", "WaveID +10", "Add 1K coins");
                 game.Run("click ShowComfirmation", "click btnConfirm");
                 Assert.True(Shown("RankUpPopup/Panel"));
                 game.Run("click OnExitRankedPopup");
@@ -189,12 +171,12 @@ namespace GartaNix.Tests
             {
                 WaitOnline();
                 Resources.Load<RewardConfig>("Configs/RewardConfig").BoosterDuration = 15;
-                WaitFor(game, () => PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_BOOSTER));
+                game.Until(() => PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_BOOSTER));
                 game.Run("click OnFirstBuy", "click btnMainMenu", "click boosterAdBtn/button", "wait 1");
                 Assert.True(GameManager.Instance.IsInBoostAdEffect);
                 Assert.False(Button("boosterAdBtn/button").interactable);
 
-                WaitFor(game, () => GameSession.Find<Enemy>() != null);
+                game.Until(() => GameSession.Find<Enemy>() != null);
                 Enemy enemy = GameSession.Find<Enemy>();
                 double before = Coins;
                 enemy.Hit(0.5, Vector2.zero, enemy.transform.position);
@@ -212,10 +194,10 @@ namespace GartaNix.Tests
             {
                 WaitOnline();
                 game.Run("click OnFirstBuy");
-                Cheat(game, "Reduce AP Ads Time");
+                game.Cheat("Reduce AP Ads Time");
                 // The roll's threshold: an ad offer, then a direct one.
                 Set(ActionPhaseAdsManager.Instance, "adsThreshold", 1f);
-                WaitFor(game, () => GameSession.Active("giftButton"));
+                game.Until(() => GameSession.Active("giftButton"));
                 double before = Coins, reward = ActionPhaseAdsManager.Instance.GetActionPhaseReward(true);
                 game.Run("click giftButton", "wait 0.5");
                 Assert.False(Shown("popupAp/btnDoubleReward"));
@@ -224,14 +206,14 @@ namespace GartaNix.Tests
                 Paid(before, reward);
 
                 Set(ActionPhaseAdsManager.Instance, "adsThreshold", -1f);
-                WaitFor(game, () => GameSession.Active("giftButton"));
+                game.Until(() => GameSession.Active("giftButton"));
                 reward = ActionPhaseAdsManager.Instance.GetActionPhaseReward(false);
                 game.Run("click giftButton");
-                WaitFor(game, () => Button("popupAp/btnDoubleReward").interactable);
+                game.Until(() => Button("popupAp/btnDoubleReward").interactable);
                 Assert.Equal(LargeNumberDisplayer.NumberToString(reward), Text("popupAp/rewardText"));
                 game.Run("click popupAp/OnOkBtnClicked");
 
-                WaitFor(game, () => LoopWrapper.Instance.IsBannerOnScreen());
+                game.Until(() => LoopWrapper.Instance.IsBannerOnScreen());
                 game.Run("tap 540 1850", "wait 0.5");
                 Assert.True(GameSession.Active("popupBanner"));
                 before = Coins;
@@ -251,24 +233,24 @@ namespace GartaNix.Tests
                 int rewardPopups = 0;
                 game.Run("click OnFirstBuy");
                 Assert.False(MissionManager.Instance.IsFeatureUnlocked);
-                Cheat(game, "TowerLevel +10", "TowerLevel +10", "WaveID +10");
-                WaitFor(game, () => MissionManager.Instance.IsFeatureUnlocked);
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "WaveID +10");
+                game.Until(() => MissionManager.Instance.IsFeatureUnlocked);
                 UIEvent.UI_OPEN_MISSION_REWARD_CONTROLLER += (reward, id) => rewardPopups++;
                 Assert.Equal(MissionID.KillT1Enemy, MissionManager.Instance.ActiveMissionID);
-                WaitFor(game, () => MissionManager.Instance.ProgressOfActiveMission > 0);
+                game.Until(() => MissionManager.Instance.ProgressOfActiveMission > 0);
                 game.Run("click btnMainMenu");
                 Assert.Equal("Kill 50 tier 1 enemies", GameSession.Text("missionDesc"));
 
-                Cheat(game, "Increase Mission Difficult");
+                game.Cheat("Increase Mission Difficult");
                 Assert.Equal(150, MissionManager.Instance.MissionItems[MissionID.KillT1Enemy].Target);
                 double reward = MissionManager.Instance.RewardAmount;
-                Cheat(game, "Complete Mission");
+                game.Cheat("Complete Mission");
                 game.Run("wait 0.1");
                 Assert.True(GameSession.Active("popupMission"));
                 Assert.Equal(LargeNumberDisplayer.NumberToString(reward), Text("popupMission/rewardAmount"));
                 double before = Coins;
                 game.Run("click popupMission/OnOkBtnClicked", "wait 1");
-                Cheat(game, "Complete Mission");
+                game.Cheat("Complete Mission");
                 game.Run("wait 1");
                 Assert.Equal(1, rewardPopups);
                 Assert.False(GameSession.Active("popupMission"));
@@ -277,7 +259,7 @@ namespace GartaNix.Tests
                 game.Run("click btnClose", "click btnMainMenu");
                 Assert.True(GameSession.Active("coolDownPanel"));
                 Assert.StartsWith("00:29:", GameSession.Text("missionCoolDown"));
-                Cheat(game, "Skip Mission Cooldown");
+                game.Cheat("Skip Mission Cooldown");
                 game.Run("wait 0.1");
                 Assert.NotEqual(MissionID.KillT1Enemy, MissionManager.Instance.ActiveMissionID);
                 Assert.False(MissionManager.Instance.IsActiveMissionCompleted);
@@ -290,10 +272,10 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 game.Run("click OnFirstBuy");
-                Cheat(game, "Clear All Enemies And Win");
+                game.Cheat("Clear All Enemies And Win");
                 Assert.Equal(1, ProfileManager.Instance.userProfile.commanderExp);
 
-                Cheat(game, "Increase Commander Level");
+                game.Cheat("Increase Commander Level");
                 game.Run("wait 0.1");
                 Assert.Equal(1, ProfileManager.Instance.userProfile.commanderLevel);
                 Assert.True(GameSession.Find<CommanderLevelUpPopup>().IsShowing);
@@ -309,8 +291,8 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 WaitOnline();
-                Cheat(game, "Add 1K coins");
-                WaitFor(game, () => PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_BOOSTER));
+                game.Cheat("Add 1K coins");
+                game.Until(() => PointcutTrigger.IsIVAvailable(AdsLocation.ENTER_SECTION_BOOSTER));
                 game.Run("click OnFirstBuy", "click btnDamage", "click btnMainMenu", "click boosterAdBtn/button", "wait 20", "click UIStatisticsPopup/Show");
 
                 ProfileManager.StatProfile stats = ProfileManager.Instance.userProfile.Stats;
@@ -329,13 +311,13 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 game.Run("click OnFirstBuy");
-                Cheat(game, "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
                 game.Run("click btnMainMenu", "click UISkillLabBtn/button", "wait 0.1");
                 Assert.True(Coins < 500);
                 Assert.DoesNotContain(Object.FindObjectsOfType<Button>(), b => b.name == "btnUpgrade" && b.interactable);
                 Assert.False(SkillLabManager.Instance.UpgradeSkill(SkillType.LASER));
 
-                Cheat(game, "Add 1M coins");
+                game.Cheat("Add 1M coins");
                 game.Run("wait 0.1");
                 bool[] upgradable = Object.FindObjectsOfType<Button>().Where(b => b.name == "btnUpgrade").Select(b => b.interactable).ToArray();
                 Assert.Equal(new[] { true, true, true, true, true, false, false, false, false, false, false, false }, upgradable);
@@ -351,7 +333,7 @@ namespace GartaNix.Tests
             {
                 Resources.Load<RewardConfig>("Configs/RewardConfig").BoosterDuration = 5;
                 game.Run("click OnFirstBuy");
-                Cheat(game, "No Ads Flow");
+                game.Cheat("No Ads Flow");
                 game.Run("click btnMainMenu", "click boosterAdBtn/button");
                 Assert.True(GameManager.Instance.IsInBoostAdEffect);
 
@@ -377,14 +359,14 @@ namespace GartaNix.Tests
                 double boss = 0;
                 WaitOnline();
                 game.Run("click OnFirstBuy");
-                Cheat(game, "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "Reduce AP Ads Time");
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "Reduce AP Ads Time");
                 Set(ActionPhaseAdsManager.Instance, "adsThreshold", -1f);
-                WaitFor(game, () => GameSession.Active("giftButton"));
+                game.Until(() => GameSession.Active("giftButton"));
                 double gift = ActionPhaseAdsManager.Instance.GetActionPhaseReward(false);
                 game.Run("click giftButton");
                 UIEvent.UI_OPEN_BOSS_REWARD_CONTROLLER += reward => boss = reward;
-                Cheat(game, "Jump to Boss Wave");
-                WaitFor(game, () => GameSession.Active("popupBoss"));
+                game.Cheat("Jump to Boss Wave");
+                game.Until(() => GameSession.Active("popupBoss"));
 
                 game.Run("wait 0.5", "click popupBoss/btnDoubleReward", "wait 0.5");
                 Assert.Equal(LargeNumberDisplayer.NumberToString(boss * 2), Text("popupBoss/rewardText"));

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Reflection;
 using System.Linq;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -23,46 +21,7 @@ namespace GartaNix.Tests
             return GameSession.Find<T>().transform.Find(child).gameObject.activeInHierarchy;
         }
 
-        /// <summary>Types each command into the debug console and sends it.</summary>
-        private static void Cheat(GameSession game, params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                game.Run("type inputField " + command, "key Return");
-            }
-        }
-
-        /// <summary>
-        /// Plays game time until the condition holds; the stand-in server answers in real time.
-        /// </summary>
-        private static void Until(GameSession game, Func<bool> condition)
-        {
-            for (int i = 0; i < 300 && !condition(); i++)
-            {
-                game.Run("wait 0.1");
-                Thread.Sleep(10);
-            }
-            Assert.True(condition());
-        }
-
         private static bool RemoteConfigApplied() => CromManager.Instance.CRM_Version["Version"]["Value"].AsInt == 323;
-
-        /// <summary>What the game and the stand-ins log while the commands run.</summary>
-        private static string Logged(GameSession game, params string[] commands)
-        {
-            TextWriter console = Console.Out;
-            StringWriter log = new StringWriter();
-            Console.SetOut(log);
-            try
-            {
-                game.Run(commands);
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return log.ToString();
-        }
 
         [Fact]
         public void AgeGateAndConsentAreAnsweredOnce()
@@ -120,15 +79,15 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Until(game, RemoteConfigApplied);
+                game.Until(RemoteConfigApplied);
                 // The remote RateGame section (start 8, loop 4) shows it on wave index 11.
-                Cheat(game, "WaveID +10", "Clear All Enemies And Win");
+                game.Cheat("WaveID +10", "Clear All Enemies And Win");
                 Assert.False(Shown<RateGamePopup>("Display"));
-                Cheat(game, "Clear All Enemies And Win");
+                game.Cheat("Clear All Enemies And Win");
                 Assert.True(Shown<RateGamePopup>("Display"));
 
-                Assert.Contains("[Browser stand-in] open game review", Logged(game, "click OnOKPressed"));
-                Cheat(game, "Jump to Boss Wave", "Clear All Enemies And Win");
+                Assert.Contains("[Browser stand-in] open game review", game.Logged("click OnOKPressed"));
+                game.Cheat("Jump to Boss Wave", "Clear All Enemies And Win");
                 Assert.Equal(20, SpawnManager.Instance.CurrentWave);
                 Assert.False(Shown<RateGamePopup>("Display"));
             }
@@ -139,12 +98,12 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Until(game, RemoteConfigApplied);
+                game.Until(RemoteConfigApplied);
                 // Denied on wave index 11, 19 and 39: the code counts no denials (maxDeniedTimes 2).
                 foreach (string[] toNext in new[] { new[] { "WaveID +10", "Clear All Enemies And Win" }, new[] { "Jump to Boss Wave" }, new[] { "WaveID +10", "Jump to Boss Wave" } })
                 {
-                    Cheat(game, toNext);
-                    Cheat(game, "Clear All Enemies And Win");
+                    game.Cheat(toNext);
+                    game.Cheat("Clear All Enemies And Win");
                     Assert.True(Shown<RateGamePopup>("Display"), SpawnManager.Instance.CurrentWave.ToString());
                     game.Run("click OnDeniedPressed");
                     Assert.False(Shown<RateGamePopup>("Display"));
@@ -158,10 +117,10 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 // The shipped 2.7.4 is older than the server's latest 2.8.0: an optional update.
-                Until(game, () => Shown<PopupManager>("popupQuestion/Display") && LoopWrapper.Instance.IsOnline);
+                game.Until(() => Shown<PopupManager>("popupQuestion/Display") && LoopWrapper.Instance.IsOnline);
                 Assert.Equal("Version 2.8.0 is out, with new bosses and better rewards. Update now!", GameSession.Text("description"));
 
-                Assert.Contains("[Browser stand-in] open game update", Logged(game, "click OnYesClick"));
+                Assert.Contains("[Browser stand-in] open game update", game.Logged("click OnYesClick"));
                 Assert.False(Shown<PopupManager>("popupQuestion/Display") || Shown<PopupManager>("popupOK/Display"));
             }
         }
@@ -176,9 +135,9 @@ namespace GartaNix.Tests
                 config.version = "2.6.0";
                 try
                 {
-                    Until(game, () => Shown<PopupManager>("popupOK/Display"));
+                    game.Until(() => Shown<PopupManager>("popupOK/Display") && LoopWrapper.Instance.IsOnline);
 
-                    Assert.Contains("[Browser stand-in] open game update", Logged(game, "click OnYesClick"));
+                    Assert.Contains("[Browser stand-in] open game update", game.Logged("click OnYesClick"));
                     Assert.True(Shown<PopupManager>("popupOK/Display"));
                     Assert.Contains("2.8.0 is out", GameSession.Text("description"));
                 }
@@ -195,11 +154,11 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 // The store's items come after the remote config.
-                Until(game, () => RemoteConfigApplied() && typeof(IapManager).GetField("iapItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(IapManager.Instance) != null);
+                game.Until(() => RemoteConfigApplied() && typeof(IapManager).GetField("iapItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(IapManager.Instance) != null);
 
                 // Completing wave index 12 triggers the remove-ads pop-up; the stand-in answers it with the pack.
-                Cheat(game, "WaveID +10", "Clear All Enemies And Win", "Clear All Enemies And Win");
-                string log = Logged(game, "type inputField Clear All Enemies And Win", "key Return", "wait 1");
+                game.Cheat("WaveID +10", "Clear All Enemies And Win", "Clear All Enemies And Win");
+                string log = game.Logged("type inputField Clear All Enemies And Win", "key Return", "wait 1");
                 Assert.Contains("pop-up enter_section_remove_ads_popups answered buy:gartanix_remove_ads", log);
                 Assert.Contains("[Billing stand-in] gartanix_remove_ads: not paid", log);
                 Assert.False(ProfileManager.Instance.userProfile.isRemovedAds);
@@ -213,13 +172,13 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 double coins = GameManager.Instance.RealCurrency;
-                Cheat(game, "Add 1M");
+                game.Cheat("Add 1M");
                 Assert.Equal(coins + 1000000d, GameManager.Instance.RealCurrency);
 
                 game.Run("click listCmdButton", "click Jump to Boss Wave Cmd");
                 Assert.Equal(9, SpawnManager.Instance.CurrentWave);
 
-                Cheat(game, "Auto Play");
+                game.Cheat("Auto Play");
                 game.Run("wait 5");
                 Assert.Equal(4, TowerManager.Instance.GetTowers().Count(t => t.TotalLevel > 0));
                 Assert.True(GameManager.Instance.RealCurrency < coins + 1000000d);
@@ -231,7 +190,7 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Cheat(game, "nonsense");
+                game.Cheat("nonsense");
                 Assert.Contains("Unrecognized command: nonsense", GameSession.Text("consoleText"));
                 Assert.Equal(0d, GameManager.Instance.RealCurrency);
                 Assert.Equal(0, SpawnManager.Instance.CurrentWave);
@@ -243,8 +202,8 @@ namespace GartaNix.Tests
         {
             using (GameSession game = new GameSession())
             {
-                Until(game, () => LoopWrapper.Instance.IsOnline);
-                Cheat(game, "Fake Ads");
+                game.Until(() => LoopWrapper.Instance.IsOnline);
+                game.Cheat("Fake Ads");
                 game.Run("click boosterAdBtn/button", "wait 1.5");
                 Assert.True(Shown<FakeAdsView>("_display"));
                 Assert.Equal(0f, Time.timeScale);
