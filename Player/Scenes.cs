@@ -16,28 +16,28 @@ using Object = UnityEngine.Object;
 
 public static class Scenes
 {
-    // The objects of the Game scene, in the order they wake up.
+    // The objects of the Game scene, in the order they wake up (the skill lab's listeners before the towers that unlock it).
     static readonly Type[] GameObjects =
     {
         typeof(ProfileManager), typeof(SoundMgr), typeof(MusicController), typeof(PrestigeManager), typeof(SkillLabManager),
         typeof(CommanderLevelManager), typeof(StatisticsManager), typeof(GameManager), typeof(SpawnManager), typeof(MissionManager),
-        typeof(PoolManager), typeof(TowerManager), typeof(TapManager), typeof(CarePackageManager), typeof(ActionPhaseAdsManager),
+        typeof(PoolManager), typeof(UISkillLabBtn), typeof(UIMainMenuNotification), typeof(UISkillLabNotification), typeof(TowerManager), typeof(TapManager), typeof(CarePackageManager), typeof(ActionPhaseAdsManager),
         typeof(IapManager), typeof(CromManager), typeof(CrmPopUpsManager), typeof(RateGameManager), typeof(NewVersionUtils),
         typeof(PushNotificationMgr), typeof(LoadingManager), typeof(TutoManager), typeof(AutoPlayManager), typeof(DangerZone),
         typeof(GlobalVFX), typeof(CoinVFX), typeof(DebugConsoleView), typeof(LoadingScreen), typeof(FakeAdsView),
         typeof(UITopBar), typeof(UIWavePanel), typeof(UIWaveInfo), typeof(UITapCounter), typeof(UIMainMenu), typeof(UIMainMenuMission),
-        typeof(UIMainMenuNotification), typeof(UIPrestigeNotification), typeof(UISkillLabNotification), typeof(MedalAutoChange),
+        typeof(UIPrestigeNotification), typeof(MedalAutoChange),
         typeof(UIRewardController), typeof(UIActionPhaseAdsController), typeof(PopupManager), typeof(UISettingsBtn),
         typeof(UISettingsPopup), typeof(CreditsLoader), typeof(UIStatisticsPopup), typeof(UIPrestigePopup), typeof(RankUpPopup),
         typeof(UITimeWrapPopup), typeof(UIRevivePopup), typeof(MissionPopup), typeof(MissionTutorial), typeof(PrestigeTutorial),
-        typeof(SkillLabMenu), typeof(UISkillLabBtn), typeof(UIQuitPopup), typeof(MenuAgeGate), typeof(ConsentPopUp),
+        typeof(SkillLabMenu), typeof(UIQuitPopup), typeof(MenuAgeGate), typeof(ConsentPopUp),
         typeof(RateGamePopup), typeof(UINoAdsBtn), typeof(UIRestoreTransactionBtn), typeof(UINoAdsPopup), typeof(UINoInternetPopup),
         typeof(UIPanelAdPlaceholder), typeof(UITutoStep1Container), typeof(UITutoStep8Container),
     };
 
     // "Class.Method [control]": a Button (a Toggle for a bool handler) named after the method, or the
     // control the field names, or the control on the object itself; "Close" hides the panel it sits in,
-    // and "!panel" hides the panel after the call.
+    // and "!panel" hides the panel after the call; "object/Class.Method" wires it on that object only.
     static readonly string[] Handlers =
     {
         "Tower.OnFirstBuy panelFirstBuy", "UISelectableSkillBtn.OnBtnClicked btn", "UIMainMenu.Show btnMainMenu", "UIMainMenu.Hide btnClose",
@@ -52,11 +52,12 @@ public static class Scenes
         "UIIdleRewardPopup.OnWatchAdBtnClicked btnDoubleEarningNormal", "UIIdleRewardPopup.OnBtnComfirmRemovedAdsClicked btnDoubleEarningRemovedAds",
         "UIApRewardPopup.OnOkBtnClicked", "UIApRewardPopup.OnWatchAdBtnClicked btnDoubleReward", "UIBossRewardPopup.OnOkBtnClicked",
         "UIBossRewardPopup.OnWatchAdBtnClicked btnDoubleReward", "UIMissionRewardPopup.OnOkBtnClicked", "UIBannerRewardPopup.OnOkBtnClicked",
-        "UIActionPhaseAdsController.OnGiftBtnClicked giftButton", "UIBoosterAdBtn.OnBoosterBtnClicked button", "UIMainMenuMission.OnClick",
+        "UIActionPhaseAdsController.OnGiftBtnClicked giftButton", "UIBoosterAdBtn.OnBoosterBtnClicked button", "UIMainMenuMission.OnClick titlePanel",
         "MissionPopup.Close panel", "SkillLabMenu.OpenSkillLab UISkillLabBtn.button", "SkillLabMenu.Close Panel",
+        "UIMainMenuNotification.TurnOffSkillLabNoti UISkillLabBtn.button", "UISkillLabNotification.TurnOffIcon UISkillLabBtn.button",
         "SkillLabUpgradeButton.OnUpgradeBtnClicked btnUpgrade", "UILeaderboardBtn.OnClicked button", "UIMoreGameBtn.OnClick",
         "UINoAdsBtn.Buy", "UIRestoreTransactionBtn.RestoreTransaction", "UINoAdsPopup.OnClose content", "UINoInternetPopup.OnClose panel",
-        "UIQuitPopup.OnQuitBtnClicked panel", "UIQuitPopup.Close panel", "PopUpControl.OnYesClick Display", "PopUpControl.OnNoClick Display",
+        "UIQuitPopup.OnQuitBtnClicked panel", "UIQuitPopup.Close panel", "PopUpControl.OnYesClick Display", "popupQuestion/PopUpControl.OnNoClick Display",
         "RateGamePopup.OnOKPressed Display", "RateGamePopup.OnDeniedPressed Display", "ConsentPopUp.Accept Display",
         "ConsentPopUp.PP Display", "ConsentPopUp.TOS Display", "ConsentPopUp.EULA Display", "MenuAgeGate.OnAcceptPressed buttonAccept",
         "MenuAgeGate.OnPolicyPressed display", "MenuAgeGate.OnTermOfUsePressed display", "MenuAgeGate.OnAgreementPressed display",
@@ -112,7 +113,7 @@ public static class Scenes
         }
         foreach (Component c in roots.Where(r => r != null).SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(true)).ToList())
         {
-            foreach (string h in Handlers.Where(h => h.StartsWith(c.GetType().Name + ".")))
+            foreach (string h in Handlers.Where(h => h.StartsWith(c.GetType().Name + ".") || h.StartsWith(c.name + "/" + c.GetType().Name + ".")))
             {
                 Wire(c, h.Split(' ', '.'));
             }
@@ -150,6 +151,7 @@ public static class Scenes
         // The music source plays the normal song from the start, and the sound manager fades that source.
         AudioSource music = (AudioSource)Get(Find<MusicController>(), "InGameMusic");
         music.clip = (AudioClip)Get(Find<MusicController>(), "normalSong");
+        music.loop = true;
         Set(Find<SoundMgr>(), "m_IGMusicController", music);
         GameObject content = (GameObject)Get(Find<UISettingsPopup>(), "content");
         ToggleGroup languages = (ToggleGroup)Add(content, typeof(ToggleGroup));
@@ -157,6 +159,17 @@ public static class Scenes
         {
             Set(Add(Child(content, language.ToString()), typeof(UILanguageBtn)), "language", language).GetComponent<Toggle>().group = languages;
         }
+        // Views the scene holds hidden until their code shows them; the wave texts sit in the panels the wave panel switches.
+        ((GameObject)Get(Find<MenuAgeGate>(), "underAge")).SetActive(false);
+        ((Component)Get(Find<UIMainMenu>(), "btnClose")).gameObject.SetActive(false);
+        ((Component)Get(Find<UISkillLabNotification>(), "image")).gameObject.SetActive(false);
+        foreach (string text in new[] { "Normal txtCurrentWave", "Normal txtNextWave", "Boss txtBossWave" })
+        {
+            string[] p = text.Split(' ');
+            ((Component)Get(Find<UIWavePanel>(), p[1])).transform.SetParent(((GameObject)Get(Find<UIWavePanel>(), "panel" + p[0])).transform, false);
+        }
+        // The credits container holds its fixed first row; CreditsLoader clears the rows after it.
+        Child(((Component)Get(Find<CreditsLoader>(), "container")).gameObject, "Row");
         GameObject pools = Find<PoolManager>().gameObject;
         foreach (KeyValuePair<string, GameObject> p in prefabs.Where(p => p.Key.StartsWith("prefab")))
         {

@@ -145,6 +145,7 @@ namespace GartaNix.Tests
             {
                 game.Cheat("Add 1M coins");
                 game.Run("click OnFirstBuy", "click btnDamage");
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
                 SkillLabManager.Instance.UpgradeSkill(SkillType.LASER);
                 game.Cheat("WaveID +10");
                 game.Cheat("Clear All Enemies And Win");
@@ -153,12 +154,14 @@ namespace GartaNix.Tests
                 game.Run("wait 1");
                 double coins = ProfileManager.Instance.userProfile.Currency;
                 MissionID mission = MissionManager.Instance.ActiveMissionID;
+                long damage = ProfileManager.Instance.userProfile.TowerProfiles[0].DamageLevel;
                 game.Restart();
                 game.Run("wait 3");
 
                 Assert.Equal(coins, ProfileManager.Instance.userProfile.Currency);
-                Assert.Equal(2, ProfileManager.Instance.userProfile.TowerProfiles[0].DamageLevel);
+                Assert.Equal(damage, ProfileManager.Instance.userProfile.TowerProfiles[0].DamageLevel);
                 Assert.Equal(1, SkillLabManager.Instance.GetCurrentSkillLevel(SkillType.LASER));
+                Assert.True(GameSession.Find<UISkillLabBtn>().GetComponentInChildren<Button>().interactable);
                 Assert.Equal(mission, MissionManager.Instance.ActiveMissionID);
                 Assert.True(MissionManager.Instance.IsActiveMissionCompleted);
             }
