@@ -210,6 +210,7 @@ public class DebugConsoleView : MonoSingleton<DebugConsoleView>
 
         // Add listener to send button
         sendButton.onClick.AddListener(() => SetCommand());
+        consoleButton.onClick.AddListener(() => OnConsoleClick());
 
         if (buttonsCmdContainer != null)
         {
@@ -310,9 +311,11 @@ public class DebugConsoleView : MonoSingleton<DebugConsoleView>
     // Parse the whole console text for any valid command based on inputfield value.
     private string GetCommand(string command)
     {
-        // Matches against the currentCommand field, not the argument. The first key containing it,
-        // ignoring case, wins in dictionary order. An empty search matches every key. The argument
-        // is returned only when nothing matches.
+        // Matches against the currentCommand field, not the argument. A key equal to it wins;
+        // otherwise the first key containing it, ignoring case, wins in dictionary order. An empty
+        // search matches every key. The argument is returned only when nothing matches.
+        if (debugCommands.ContainsKey(currentCommand))
+            return currentCommand;
         foreach (var debugCommand in debugCommands)
         {
             if (debugCommand.Key.ToLower().Contains(currentCommand.ToLower()))

@@ -250,7 +250,8 @@ public class UIIdleRewardPopup : MonoBehaviour
 
         GartaNix.Utility.Log("[UIRewardPopup] OnWatchAdBtnClicked() Showing ads");
         GameEvents.ON_CONFIRM_SHOW_IV.Invoke(GartaNix.AdsLocation.ENTER_SECTION_DOUBLE_IDLE_EARNING);
-        // Keeps the undoubled amount in PlayerPrefs before the ad shows.
+        // Keeps the undoubled amount in PlayerPrefs before the ad shows, for an ad that never
+        // comes back; OnWatchAdComplete clears it.
         PlayerPrefs.SetString("PriorAdsReward", cachedReward.ToString());
         isWaitingForDoubleReward = true;
     }
@@ -279,6 +280,7 @@ public class UIIdleRewardPopup : MonoBehaviour
     {
         if (adsLocation == AdsLocation.ENTER_SECTION_DOUBLE_IDLE_EARNING)
         {
+            PlayerPrefs.SetString("PriorAdsReward", string.Empty);
             if (shouldDeliverReward)
             {
                 // Doubled in place; the player still has to press OK to collect it.

@@ -161,6 +161,7 @@ namespace GartaNix.Tests
                 Assert.False(GameSession.Active("popupIdle"));
                 Paid(before, idle * 2);
                 Assert.True(Coins - before < idle * 2 + 50);
+                Assert.Equal(string.Empty, PlayerPrefs.GetString("PriorAdsReward", string.Empty));
             }
         }
 

@@ -182,6 +182,17 @@ namespace GartaNix.Tests
                 game.Run("wait 5");
                 Assert.Equal(4, TowerManager.Instance.GetTowers().Count(t => t.TotalLevel > 0));
                 Assert.True(GameManager.Instance.RealCurrency < coins + 1000000d);
+
+                long wave = SpawnManager.Instance.CurrentWave;
+                game.Cheat("WaveID +1");
+                Assert.Equal(wave + 1, SpawnManager.Instance.CurrentWave);
+                game.Cheat("WaveID +10");
+                Assert.Equal(wave + 11, SpawnManager.Instance.CurrentWave);
+
+                game.Run("click consoleButton");
+                Assert.True(GameSession.Active("consoleContainer"));
+                game.Run("click consoleButton");
+                Assert.False(GameSession.Active("consoleContainer"));
             }
         }
 
