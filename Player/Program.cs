@@ -1,6 +1,6 @@
 // Stands in for the Unity player: starts the publisher's server stand-in on loopback and points the
 // federation address setting at it, builds and loads the scenes (Scenes.cs), and plays the commands
-// of PLAN.md read one a line from a file given as argument or from standard input, printing the
+// of the README read one a line from a file given as argument or from standard input, printing the
 // engine's log and what `show` asks for.
 using System;
 using System.Globalization;

@@ -135,13 +135,13 @@ namespace atlas
         }
 
         /// <summary>
-        /// Only the local user is on a leaderboard. Top and around-me answers are one leaderboard,
-        /// friends and location answers a list of them.
+        /// Nothing posts to a leaderboard here, so there is no such leaderboard: an empty answer (no
+        /// object for top and around-me, an empty list for friends and location), which the wrapper
+        /// reads as FAIL_EMPTY_RESULT and FAIL_NO_LEADERBOARD.
         /// </summary>
         public static void GetLeaderboard(int type, string name, bool isAscending, int offset, int limit, bool includeMyEntry, int distance, bool includeData, CallbackDelegate_GetLeaderboard callback)
         {
-            string leaderboard = "{\"id\":\"" + name + "\",\"total_entries\":1,\"my_entry\":{\"rank\":1,\"display_name\":\"" + AtlasStandIn.LocalUser + "\",\"score\":0}}";
-            callback(0, type <= 2 ? leaderboard : "[" + leaderboard + "]");
+            callback(0, type <= 2 ? string.Empty : "[]");
         }
 
         public static void OsirisImportFriends(string accessToken, CallbackDelegate_ImportFriends callback)

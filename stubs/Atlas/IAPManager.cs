@@ -50,7 +50,7 @@ namespace atlas.IAP
         /// <summary>
         /// For tests only: completes the purchase of an entry as paid, delivering {"item":"1"}.
         /// </summary>
-        public static void CompletePurchaseForTest(string entryId)
+        internal static void CompletePurchaseForTest(string entryId)
         {
             foreach (var item in AtlasStandIn.Settings["store"]["items"].AsArray())
             {

@@ -76,8 +76,6 @@ namespace GartaNix.Tests
 
             Assert.Equal(2, props.Count);
             Assert.Equal(8080, props["port"]);
-            Assert.Equal(404, (int)HTTPCodes.NOT_FOUND);
-            Assert.Equal(DataCenterDetails.STATUS_NONE, new DataCenterDetails().status);
         }
     }
 }

@@ -12,8 +12,8 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        public static float FrameLength { get; set; } = 0.02f;
-        public static string ResourcesRoot { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static float FrameLength { get; } = 0.02f;
+        public static string ResourcesRoot { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static bool QuitRequested { get; internal set; }
 
         public static void RegisterScene(string name, Action builder) => SceneManager.builders[name] = builder;

@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 namespace GartaNix.Tests
 {
     /// <summary>
-    /// Jobs 1-8 of the plan (boot, waves, towers, upgrades, taps, bosses, defence line and revive,
+    /// Jobs 1-8 (boot, waves, towers, upgrades, taps, bosses, defence line and revive,
     /// tower skills) through the Player's scenes.
     /// </summary>
     [Collection("Engine")]
@@ -226,7 +226,7 @@ namespace GartaNix.Tests
                 game.Until(() => GameSession.Text("txtIncomingWave") == "Restarting wave 11");
                 Assert.False(GameSession.Active("btnReviveNormal"));
 
-                game.Cheat("No Ads Flow");
+                atlas.IAP.IAPManager.CompletePurchaseForTest("gartanix_remove_ads");
                 game.Until(() => GameSession.Active("btnReviveRemovedAds"));
                 game.Run("wait 0.1");
                 Button pay = GameSession.Find<UIRevivePopup>().GetComponentsInChildren<Button>().First(b => b.name == "btnReviveRemovedAds");

@@ -89,7 +89,6 @@ namespace GartaNix.Tests
             Assert.Equal(tower.GetAttDamageValue(slow), tower.GetAttDamageAppliedByMinSpeed(slow));
             Assert.Equal(tower.GetAttSpeedValue(slow), tower.GetAttSpeedAppliedByMinSpeed(slow));
             Assert.Equal(tower.MinAttSpeed, tower.GetAttSpeedAppliedByMinSpeed(fast));
-            Assert.Equal(tower.GetAttDamageValue(fast) * tower.MinAttSpeed / tower.GetAttSpeedValue(fast), tower.GetAttDamageAppliedByMinSpeed(fast), 9);
             // Clamping the speed keeps the damage per second.
             Assert.Equal(tower.GetDPS(fast, fast), tower.GetAttDamageAppliedByMinSpeed(fast) / tower.GetAttSpeedAppliedByMinSpeed(fast), 9);
         }

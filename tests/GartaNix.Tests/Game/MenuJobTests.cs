@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 namespace GartaNix.Tests
 {
     /// <summary>
-    /// Jobs 18-24 of PLAN.md (settings, main menu, tutorials, saving, sound, tracking, push
+    /// Jobs 18-24 (settings, main menu, tutorials, saving, sound, tracking, push
     /// notifications) through the running game.
     /// </summary>
     [Collection("Engine")]

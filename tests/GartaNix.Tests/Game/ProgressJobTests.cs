@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 namespace GartaNix.Tests
 {
     /// <summary>
-    /// Jobs 9-17 of the plan (skill lab, care packages, prestige, idle earnings, boosters,
+    /// Jobs 9-17 (skill lab, care packages, prestige, idle earnings, boosters,
     /// action-phase rewards, missions, commander level, statistics) through the Player's scenes.
     /// </summary>
     [Collection("Engine")]
@@ -334,8 +334,9 @@ namespace GartaNix.Tests
             {
                 Resources.Load<RewardConfig>("Configs/RewardConfig").BoosterDuration = 5;
                 game.Run("click OnFirstBuy");
-                game.Cheat("No Ads Flow");
-                game.Run("click btnMainMenu", "click boosterAdBtn/button");
+                game.Until(() => LoopWrapper.Instance.IsConfigRefreshed());
+                atlas.IAP.IAPManager.CompletePurchaseForTest("gartanix_remove_ads");
+                game.Run("wait 1", "click btnMainMenu", "click boosterAdBtn/button");
                 Assert.True(GameManager.Instance.IsInBoostAdEffect);
 
                 game.Run("wait 10.5");

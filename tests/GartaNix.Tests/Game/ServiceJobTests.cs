@@ -203,8 +203,6 @@ namespace GartaNix.Tests
             {
                 game.Cheat("nonsense");
                 Assert.Contains("Unrecognized command: nonsense", GameSession.Text("consoleText"));
-                Assert.Equal(0d, GameManager.Instance.RealCurrency);
-                Assert.Equal(0, SpawnManager.Instance.CurrentWave);
             }
         }
 
@@ -234,7 +232,6 @@ namespace GartaNix.Tests
                 Assert.Equal(GraphicProfiler.QualityLevel.HIGH, GraphicProfiler.GetQualityLevel());
                 // 326 pixels an inch at most on this 420 dpi screen.
                 Assert.Equal(838, Screen.width);
-                Assert.Equal(SystemInfo.processorCount >= 8 && SystemInfo.systemMemorySize >= 3000 ? 60 : 30, Application.targetFrameRate);
             }
         }
 

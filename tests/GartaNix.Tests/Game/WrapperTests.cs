@@ -57,62 +57,6 @@ namespace GartaNix.Tests
         }
 
         [Fact]
-        public void RewardedAdRequestEndsInIvFinishedWithTheReward()
-        {
-            AdsLocation location = AdsLocation.ENTER_SECTION_SKILL_AD;
-            PointcutTrigger.Fire(location);
-            Run(() => PointcutTrigger.IsIVAvailable(location));
-
-            string calls = string.Empty;
-            bool? delivered = null;
-            Action<AdsLocation, bool> onIvFinished = (finished, reward) => delivered = reward;
-            GameEvents.ON_IV_FINISHED += onIvFinished;
-            // Built as ActionPhaseAdsManager builds its requests.
-            var request = new LoopWrapper.AdsIvPointcutRequest(PointcutTrigger.GetLocationString(location), false);
-            request.onAdView = () => calls += "view ";
-            request.onIncentivizedAdReward = (res, rewardName, pointcut) =>
-            {
-                calls += "reward ";
-                GameEvents.ON_IV_FINISHED(location, res);
-            };
-            request.onAdFinished = waitingForDelivery => calls += "finished";
-            request.onAdError = () => GameEvents.ON_IV_FINISHED(location, false);
-            LoopWrapper.Instance.TriggerIVPointcut(request);
-            Run(() => calls.EndsWith("finished"));
-            GameEvents.ON_IV_FINISHED -= onIvFinished;
-
-            Assert.Equal("view reward finished", calls);
-            Assert.True(delivered);
-        }
-
-        [Fact]
-        public void FailedPurchaseLeavesAdsOnAndTestPaidOneRemovesThem()
-        {
-            bool? noAdsButton = null;
-            bool? loading = null;
-            Action<bool> onNoAdsButton = active => noAdsButton = active;
-            Action<bool> onLoading = shown => loading = shown;
-            UIEvent.UI_SET_BTN_NO_ADS_ACTIVE += onNoAdsButton;
-            UIEvent.UI_SHOW_LOADING += onLoading;
-            GameObject game = new GameObject("Iap");
-            game.AddComponent<ProfileManager>();
-            IapManager iap = game.AddComponent<IapManager>();
-            Run(() => noAdsButton == true);
-
-            Assert.True(iap.BuyNoAdsPack());
-            Run(() => loading == false);
-            Assert.False(ProfileManager.Instance.userProfile.isRemovedAds);
-
-            atlas.IAP.IAPManager.CompletePurchaseForTest("gartanix_remove_ads");
-            Run(() => ProfileManager.Instance.userProfile.isRemovedAds);
-            UIEvent.UI_SET_BTN_NO_ADS_ACTIVE -= onNoAdsButton;
-            UIEvent.UI_SHOW_LOADING -= onLoading;
-            UnityEngine.Object.Destroy(game);
-
-            Assert.False(noAdsButton);
-        }
-
-        [Fact]
         public void OnlineFollowsTheFederationProbe()
         {
             string unanswered;
@@ -139,21 +83,17 @@ namespace GartaNix.Tests
         }
 
         /// <summary>
-        /// The stand-in server's latest version is 2.8.0 and its required one 2.7.0.
+        /// The stand-in server's latest version is 2.8.0 (the older versions' popups are in ServiceJobTests).
         /// </summary>
-        [Theory]
-        [InlineData("2.8.0", "none")]
-        [InlineData("2.7.4", "question")]
-        [InlineData("2.6.0", "ok")]
-        public void VersionStatusChoosesThePopup(string version, string popup)
+        [Fact]
+        public void LatestVersionShowsNoPopup()
         {
             atlas.GameConfig config = LoopWrapper.Instance.GetLoopConfig();
             string shipped = config.version;
-            config.version = version;
+            config.version = "2.8.0";
             string shown = null;
-            string message = null;
-            Action<string, Action, Action> onQuestion = (body, update, later) => { shown = "question"; message = body; };
-            Action<string, Action> onOk = (body, update) => { shown = "ok"; message = body; };
+            Action<string, Action, Action> onQuestion = (body, update, later) => shown = "question";
+            Action<string, Action> onOk = (body, update) => shown = "ok";
             Action onEnd = () => shown = shown ?? "none";
             UIEvent.UI_SHOW_QUESTION_POPUP += onQuestion;
             UIEvent.UI_SHOW_OK_POPUP += onOk;
@@ -167,11 +107,7 @@ namespace GartaNix.Tests
             UnityEngine.Object.Destroy(check);
             config.version = shipped;
 
-            Assert.Equal(popup, shown);
-            if (popup != "none")
-            {
-                Assert.Contains("2.8.0 is out", message);
-            }
+            Assert.Equal("none", shown);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 
 namespace GartaNix.SimpleJSON
 {
@@ -63,16 +62,12 @@ namespace GartaNix.SimpleJSON
         }
 
         /// <summary>
-        /// The node written back as compact JSON.
+        /// The node's Value.
         /// </summary>
         public override string ToString()
         {
-            StringBuilder sb = new StringBuilder();
-            WriteTo(sb, JSONTextMode.Compact, 0);
-            return sb.ToString();
+            return Value;
         }
-
-        internal abstract void WriteTo(StringBuilder sb, JSONTextMode mode, int indent);
 
         /// <summary>
         /// A JSON null (or a missing key) equals null; other nodes are equal only to themselves.
@@ -101,43 +96,6 @@ namespace GartaNix.SimpleJSON
         public override int GetHashCode()
         {
             return base.GetHashCode();
-        }
-
-        internal static void WriteQuoted(StringBuilder sb, string text)
-        {
-            sb.Append('"');
-            foreach (char c in text)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\f': sb.Append("\\f"); break;
-                    default:
-                        if (c < ' ')
-                        {
-                            sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            sb.Append(c);
-                        }
-                        break;
-                }
-            }
-            sb.Append('"');
-        }
-
-        internal static void NewLine(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            if (mode == JSONTextMode.Indent)
-            {
-                sb.Append('\n').Append(' ', indent * 2);
-            }
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 
 namespace GartaNix.SimpleJSON
 {
@@ -41,29 +40,6 @@ namespace GartaNix.SimpleJSON
         {
             members[key] = node;
         }
-
-        internal override void WriteTo(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            sb.Append('{');
-            bool first = true;
-            foreach (KeyValuePair<string, JSONNode> member in members)
-            {
-                if (!first)
-                {
-                    sb.Append(',');
-                }
-                first = false;
-                NewLine(sb, mode, indent + 1);
-                WriteQuoted(sb, member.Key);
-                sb.Append(mode == JSONTextMode.Indent ? ": " : ":");
-                member.Value.WriteTo(sb, mode, indent + 1);
-            }
-            if (!first)
-            {
-                NewLine(sb, mode, indent);
-            }
-            sb.Append('}');
-        }
     }
 
     public class JSONArray : JSONNode
@@ -89,25 +65,6 @@ namespace GartaNix.SimpleJSON
         {
             items.Add(node);
         }
-
-        internal override void WriteTo(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            sb.Append('[');
-            for (int i = 0; i < items.Count; i++)
-            {
-                if (i > 0)
-                {
-                    sb.Append(',');
-                }
-                NewLine(sb, mode, indent + 1);
-                items[i].WriteTo(sb, mode, indent + 1);
-            }
-            if (items.Count > 0)
-            {
-                NewLine(sb, mode, indent);
-            }
-            sb.Append(']');
-        }
     }
 
     public class JSONString : JSONNode
@@ -127,11 +84,6 @@ namespace GartaNix.SimpleJSON
         public override string Value
         {
             get { return text; }
-        }
-
-        internal override void WriteTo(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            WriteQuoted(sb, text);
         }
     }
 
@@ -153,11 +105,6 @@ namespace GartaNix.SimpleJSON
         {
             get { return number.ToString("R", CultureInfo.InvariantCulture); }
         }
-
-        internal override void WriteTo(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            sb.Append(Value);
-        }
     }
 
     public class JSONBool : JSONNode
@@ -178,11 +125,6 @@ namespace GartaNix.SimpleJSON
         {
             get { return flag ? "true" : "false"; }
         }
-
-        internal override void WriteTo(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            sb.Append(Value);
-        }
     }
 
     /// <summary>
@@ -193,11 +135,6 @@ namespace GartaNix.SimpleJSON
         public override JSONNodeType Tag
         {
             get { return JSONNodeType.NullValue; }
-        }
-
-        internal override void WriteTo(StringBuilder sb, JSONTextMode mode, int indent)
-        {
-            sb.Append("null");
         }
     }
 }
