@@ -16,12 +16,14 @@ using Object = UnityEngine.Object;
 
 public static class Scenes
 {
-    // The objects of the Game scene, in the order they wake up (the skill lab's listeners before the towers that unlock it).
+    // The objects of the Game scene, in the order they wake up (the skill lab's listeners before the
+    // towers, whose Awake may unlock it).
     static readonly Type[] GameObjects =
     {
         typeof(ProfileManager), typeof(SoundMgr), typeof(MusicController), typeof(PrestigeManager), typeof(SkillLabManager),
         typeof(CommanderLevelManager), typeof(StatisticsManager), typeof(GameManager), typeof(SpawnManager), typeof(MissionManager),
-        typeof(PoolManager), typeof(UISkillLabBtn), typeof(UIMainMenuNotification), typeof(UISkillLabNotification), typeof(TowerManager), typeof(TapManager), typeof(CarePackageManager), typeof(ActionPhaseAdsManager),
+        typeof(PoolManager), typeof(UISkillLabBtn), typeof(UIMainMenuNotification), typeof(UISkillLabNotification), typeof(TowerManager),
+        typeof(TapManager), typeof(CarePackageManager), typeof(ActionPhaseAdsManager),
         typeof(IapManager), typeof(CromManager), typeof(CrmPopUpsManager), typeof(RateGameManager), typeof(NewVersionUtils),
         typeof(PushNotificationMgr), typeof(LoadingManager), typeof(TutoManager), typeof(AutoPlayManager), typeof(DangerZone),
         typeof(GlobalVFX), typeof(CoinVFX), typeof(DebugConsoleView), typeof(LoadingScreen), typeof(FakeAdsView),
