@@ -165,10 +165,10 @@ public static class Scenes
         ((GameObject)Get(Find<MenuAgeGate>(), "underAge")).SetActive(false);
         ((Component)Get(Find<UIMainMenu>(), "btnClose")).gameObject.SetActive(false);
         ((Component)Get(Find<UISkillLabNotification>(), "image")).gameObject.SetActive(false);
-        foreach (string text in new[] { "Normal txtCurrentWave", "Normal txtNextWave", "Boss txtBossWave" })
+        UIWavePanel wave = Find<UIWavePanel>();
+        foreach ((string text, string panel) in new[] { ("txtCurrentWave", "panelNormal"), ("txtNextWave", "panelNormal"), ("txtBossWave", "panelBoss") })
         {
-            string[] p = text.Split(' ');
-            ((Component)Get(Find<UIWavePanel>(), p[1])).transform.SetParent(((GameObject)Get(Find<UIWavePanel>(), "panel" + p[0])).transform, false);
+            ((Component)Get(wave, text)).transform.SetParent(((GameObject)Get(wave, panel)).transform, false);
         }
         // The credits container holds its fixed first row; CreditsLoader clears the rows after it.
         Child(((Component)Get(Find<CreditsLoader>(), "container")).gameObject, "Row");
