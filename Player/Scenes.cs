@@ -66,6 +66,21 @@ public static class Scenes
         "MenuAgeGate.OnQuitPressed underAge", "FakeAdsView.OnCloseAds _display",
     };
 
+    // The parts of a view (its fields, or objects of the scene) that sit in the panel its code shows and hides. The mission
+    // strip's panels sit in the main menu while the strip wakes with the scene, as its Start would clear a countdown shown before it.
+    static readonly (Type view, string panel, string[] parts)[] InPanels =
+    {
+        (typeof(UIWavePanel), "panelNormal", new[] { "txtCurrentWave", "txtNextWave", "imgHolder" }), (typeof(UIWavePanel), "panelBoss", new[] { "txtBossWave" }),
+        (typeof(UIMainMenuMission), "activePanel", new[] { "missionDesc", "missionProgress", "missionRewardAmount" }),
+        (typeof(UIMainMenuMission), "coolDownPanel", new[] { "missionCoolDown" }),
+        (typeof(UIMainMenu), "Display", new[] { "btnMoreGame", "boosterAdBtn", "titlePanel", "activePanel", "coolDownPanel" }),
+        (typeof(UIIdleRewardPopup), "panelWaveProgress", new[] { "txtWaveProgress" }),
+        (typeof(UIIdleRewardPopup), "btnDoubleEarningNormal", new[] { "txtDoubleEarning", "txtWatchAd", "imgAd" }),
+        (typeof(UIActionPhaseAdsController), "giftButton", new[] { "adIcon" }),
+        (typeof(DebugConsoleView), "consoleContainer", new[] { "consoleText", "inputField", "sendButton", "clearConsoleButton", "listCmdButton" }),
+        (typeof(DebugConsoleView), "buttonsCmdContainer", new[] { "closeCmdButton" }),
+    };
+
     // Prefab fields whose code looks up a particular component; any other prefab is a self-removing effect.
     static readonly Dictionary<string, Type> PrefabKinds = new Dictionary<string, Type>
     {
@@ -161,14 +176,17 @@ public static class Scenes
         {
             Set(Add(Child(content, language.ToString()), typeof(UILanguageBtn)), "language", language).GetComponent<Toggle>().group = languages;
         }
-        // Views the scene holds hidden until their code shows them; the wave texts sit in the panels the wave panel switches.
+        // Views the scene holds hidden until their code shows them, and the parts that sit in the panels their views switch.
         ((GameObject)Get(Find<MenuAgeGate>(), "underAge")).SetActive(false);
         ((Component)Get(Find<UIMainMenu>(), "btnClose")).gameObject.SetActive(false);
         ((Component)Get(Find<UISkillLabNotification>(), "image")).gameObject.SetActive(false);
-        UIWavePanel wave = Find<UIWavePanel>();
-        foreach ((string text, string panel) in new[] { ("txtCurrentWave", "panelNormal"), ("txtNextWave", "panelNormal"), ("txtBossWave", "panelBoss") })
+        foreach ((Type view, string panel, string[] parts) in InPanels)
         {
-            ((Component)Get(wave, text)).transform.SetParent(((GameObject)Get(wave, panel)).transform, false);
+            Component c = roots.SelectMany(Comps).First(view.IsInstanceOfType);
+            foreach (string part in parts)
+            {
+                Part(Fields(view).Any(f => f.Name == part) ? Get(c, part) : roots.SelectMany(Comps).First(k => k.name == part)).SetParent(Part(Get(c, panel)), false);
+            }
         }
         // The credits container holds its fixed first row; CreditsLoader clears the rows after it.
         Child(((Component)Get(Find<CreditsLoader>(), "container")).gameObject, "Row");
@@ -468,6 +486,8 @@ public static class Scenes
             }
         }
     }
+
+    static Transform Part(object o) => o is GameObject go ? go.transform : ((Component)o).transform;
 
     static T Find<T>() where T : Component => roots.Select(r => r.GetComponent<T>()).First(c => c != null);
 

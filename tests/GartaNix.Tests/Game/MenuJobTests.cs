@@ -70,7 +70,7 @@ namespace GartaNix.Tests
                 game.Run("click btnMainMenu", "wait 1");
                 Assert.True(Part<UIMainMenu>("Display").activeSelf);
                 Assert.True(Part<UIMainMenuNotification>("image").activeSelf);
-                Assert.True(Part<UIMainMenu>("btnMoreGame/_notificationIcon").activeSelf);
+                Assert.True(Part<UIMainMenu>("Display/btnMoreGame/_notificationIcon").activeSelf);
 
                 string log = game.Logged("click btnLeaderboard/button", "wait 1", "click btnMoreGame/OnClick");
                 Assert.Contains("[Social stand-in] leaderboard", log);
@@ -92,16 +92,16 @@ namespace GartaNix.Tests
             using (GameSession game = new GameSession())
             {
                 game.Until(() => GartaNix.LoopWrapper.Instance.IsConfigRefreshed());
-                string log = game.Logged("wait 1", "click UINoAdsBtn", "click UIRestoreTransactionBtn", "wait 6");
+                string log = game.Logged("wait 1", "click UINoAdsBtn", "click UIRestoreTransactionBtn", "click btnMainMenu", "wait 6");
                 Assert.Contains("[Billing stand-in] gartanix_remove_ads: not paid", log);
                 Assert.Contains("[Billing stand-in] restore: nothing to restore", log);
                 Assert.False(ProfileManager.Instance.userProfile.isRemovedAds);
-                Assert.True(Part<UIMainMenu>("boosterAdBtn/adIcon").activeSelf);
+                Assert.True(Part<UIMainMenu>("Display/boosterAdBtn/adIcon").activeSelf);
 
                 atlas.IAP.IAPManager.CompletePurchaseForTest("gartanix_remove_ads");
                 game.Run("wait 1");
                 Assert.True(ProfileManager.Instance.userProfile.isRemovedAds);
-                Assert.False(Part<UIMainMenu>("boosterAdBtn/adIcon").activeSelf);
+                Assert.False(Part<UIMainMenu>("Display/boosterAdBtn/adIcon").activeSelf);
                 Assert.Equal("Purchase successful. Ads are removed!", Part<PopupManager>("popupOK/Display/description").GetComponent<TMPro.TMP_Text>().text);
             }
         }

@@ -213,7 +213,7 @@ namespace GartaNix.Tests
             {
                 game.Until(() => LoopWrapper.Instance.IsOnline);
                 game.Cheat("Fake Ads");
-                game.Run("click boosterAdBtn/button", "wait 1.5");
+                game.Run("click btnMainMenu", "click boosterAdBtn/button", "wait 1.5");
                 Assert.True(Shown<FakeAdsView>("_display"));
                 Assert.Equal(0f, Time.timeScale);
 
