@@ -97,9 +97,9 @@ public class CarePackageItem : Enemy
         end = currentWay.points[targetPointIndex].transform.position;
         Vector3 mid = (start + end) / 2;
         Vector3 dir = (start - end).normalized;
-        // The x and y of dir are swapped and z is dropped. Direction (1,0) gives (0,1), so the
-        // peak sits 2 units above the midpoint.
-        Vector3 normal = new Vector3(dir.y, dir.x);
+        // dir turned a quarter turn (x and y swapped, the new x negated) and z dropped. Direction
+        // (1,0) gives (0,1), so the peak sits 2 units above the midpoint.
+        Vector3 normal = new Vector3(-dir.y, dir.x);
         peak = mid + normal * 2;
         timer = 0;
     }

@@ -96,8 +96,8 @@ public class CarePackageManager : MonoBehaviour
 
         if (type == CarePackageType.NONE)
         {
-            // A NONE roll leaves isRewardAvailable set, so no further spawn happens until
-            // OnAcceptCP, OnRefuseCP or CheatReduceTime runs.
+            // A NONE roll spawns nothing and starts a new cooldown.
+            Reset();
             return;
         }
 

@@ -113,6 +113,30 @@ namespace GartaNix.Tests
         }
 
         [Fact]
+        public void CarePackageComesAgainAfterARollOfNoKind()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("click OnFirstBuy");
+                CarePackageConfig config = Resources.Load<CarePackageConfig>("Configs/CarePackageConfig");
+                config.AvailableWave = 0;
+                // Only a kind not unlocked yet: the roll gives NONE.
+                config.chances = new[] { new CarePackageConfig.PackageChance { Type = CarePackageType.COINS, Weight = 1, UnlockWave = 99 } };
+                game.Cheat("Reduce Care Package Time");
+                game.Run("wait 2");
+                Assert.Null(GameSession.Find<CarePackageItem>());
+
+                config.chances = new[] { new CarePackageConfig.PackageChance { Type = CarePackageType.COINS, Weight = 1 } };
+                // A new cooldown of 60 to 120 s.
+                for (int i = 0; i < 121 && GameSession.Find<CarePackageItem>() == null; i++)
+                {
+                    game.Run("wait 1");
+                }
+                Assert.NotNull(GameSession.Find<CarePackageItem>());
+            }
+        }
+
+        [Fact]
         public void PrestigeRanksUpResetsWithAHigherBonusAndOffersATimeWarp()
         {
             using (GameSession game = new GameSession())
