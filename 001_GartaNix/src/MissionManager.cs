@@ -203,6 +203,13 @@ public class MissionManager : MonoBehaviour
 
 	void OnEnable()
 	{
+		// Once Init has run, enabling again only subscribes the handlers OnDisable removed.
+		if (isFeatureUnlocked)
+		{
+			RegisterEvents ();
+			return;
+		}
+
 		// If the first check fails, the manager listens for wave starts; CheckUnlockedFeature
 		// unsubscribes itself once Init has run.
 		CheckUnlockedFeature (false);
@@ -216,7 +223,8 @@ public class MissionManager : MonoBehaviour
 
 	void OnDisable()
 	{
-
+		GameEvents.ON_WAVE_START -= CheckUnlockedFeature;
+		UnregisterEvents ();
 	}
 
 	/// <summary>
@@ -237,6 +245,8 @@ public class MissionManager : MonoBehaviour
 		}
 		else
 		{
+			// Time spent in the background counts towards the cooldown, as it does after a restart.
+			activatedTimeSpan = (DateTime.Now - lastActivateTime).TotalSeconds;
 			UIEvent.UI_SHOW_MISSION_PANEL.Raise();
 		}
 	}
@@ -583,10 +593,19 @@ public class MissionManager : MonoBehaviour
 	}
 
 	#region Observers
+	// The handlers RegisterEvents subscribes, kept so that UnregisterEvents can remove them.
+	private Action<int> onEnemyKilled;
+	private Action<SkillType> onSkillUsed, onSkillLabUpgraded;
+	private Action<Tower.Characteristic> onTowerUpgraded;
+	private Action<long> onPrestigeReset;
+	private Action<GartaNix.AdsLocation, bool> onIVFinished;
+	private Action<double> onCurrencyIncrease, onExpEarned;
+	private Action<bool, CarePackageType> onCarePackage;
+
 	private void RegisterEvents()
 	{
 		// Kill enemy
-		StatEvents.ON_ENEMY_KILLED += (int tier) =>
+		StatEvents.ON_ENEMY_KILLED += onEnemyKilled = (int tier) =>
 		{
 			// Any tier other than 1 to 4 is counted as a boss kill.
 			switch (tier)
@@ -600,7 +619,7 @@ public class MissionManager : MonoBehaviour
 		};
 
 		// Skill Used
-		TrackingGameEvents.ON_SKILL_USED += (SkillType skillType) =>
+		TrackingGameEvents.ON_SKILL_USED += onSkillUsed = (SkillType skillType) =>
 		{
 			switch (skillType)
 			{
@@ -620,7 +639,7 @@ public class MissionManager : MonoBehaviour
 		};
 
 		// Upgrade Tower
-		GameEvents.ON_TOWER_UPGRADE_FINISHED += (Tower.Characteristic towerCharacteristic) =>
+		GameEvents.ON_TOWER_UPGRADE_FINISHED += onTowerUpgraded = (Tower.Characteristic towerCharacteristic) =>
 		{
 			if (towerCharacteristic == Tower.Characteristic.Damage)
 			{
@@ -633,13 +652,13 @@ public class MissionManager : MonoBehaviour
 		};
 
 		// Prestige
-		GameEvents.ON_PRESTIGE_RESET += (long param) =>
+		GameEvents.ON_PRESTIGE_RESET += onPrestigeReset = (long param) =>
 		{
 			missionItems[MissionID.UsePrestige].Increase(1);
 		};
 
 		// Watch ad
-		GameEvents.ON_IV_FINISHED += (GartaNix.AdsLocation adsLocation, bool shouldDeliverReward) =>
+		GameEvents.ON_IV_FINISHED += onIVFinished = (GartaNix.AdsLocation adsLocation, bool shouldDeliverReward) =>
 		{
 			if (shouldDeliverReward)
 			{
@@ -648,32 +667,45 @@ public class MissionManager : MonoBehaviour
 		};
 
 		// Reward real currency
-		GameEvents.ON_REAL_CURRENCY_INCREASE += (double increasedReward) =>
+		GameEvents.ON_REAL_CURRENCY_INCREASE += onCurrencyIncrease = (double increasedReward) =>
 		{
 			// The cast drops fractions, e.g. 12.9 counts as 12.
 			missionItems[MissionID.EarnCoins].Increase((int) increasedReward);
 		};
 
 		// Reward Exp
-		GameEvents.ON_EXP_EARNED += (double expEarned) =>
+		GameEvents.ON_EXP_EARNED += onExpEarned = (double expEarned) =>
 		{
 			missionItems[MissionID.EarnExpPoints].Increase((int) expEarned);
 		};
 
 		// Skill Lab
-		GameEvents.ON_SKILL_LAB_UPGRADED += (SkillType skillType) =>
+		GameEvents.ON_SKILL_LAB_UPGRADED += onSkillLabUpgraded = (SkillType skillType) =>
 		{
 			missionItems[MissionID.UpgradeSkill].Increase(1);
 		};
 
 		// Care Package
-		TrackingGameEvents.ON_CARE_PACKAGE += (bool result, CarePackageType type) =>
+		TrackingGameEvents.ON_CARE_PACKAGE += onCarePackage = (bool result, CarePackageType type) =>
 		{
 			if (result)
 			{
 				missionItems[MissionID.UseCarePackage].Increase(1);
 			}
 		};
+	}
+
+	private void UnregisterEvents()
+	{
+		StatEvents.ON_ENEMY_KILLED -= onEnemyKilled;
+		TrackingGameEvents.ON_SKILL_USED -= onSkillUsed;
+		GameEvents.ON_TOWER_UPGRADE_FINISHED -= onTowerUpgraded;
+		GameEvents.ON_PRESTIGE_RESET -= onPrestigeReset;
+		GameEvents.ON_IV_FINISHED -= onIVFinished;
+		GameEvents.ON_REAL_CURRENCY_INCREASE -= onCurrencyIncrease;
+		GameEvents.ON_EXP_EARNED -= onExpEarned;
+		GameEvents.ON_SKILL_LAB_UPGRADED -= onSkillLabUpgraded;
+		TrackingGameEvents.ON_CARE_PACKAGE -= onCarePackage;
 	}
 
 	/// <summary>

@@ -263,6 +263,14 @@ namespace GartaNix.Tests
                 UIEvent.UI_OPEN_MISSION_REWARD_CONTROLLER += (reward, id) => rewardPopups++;
                 Assert.Equal(MissionID.KillT1Enemy, MissionManager.Instance.ActiveMissionID);
                 game.Until(() => MissionManager.Instance.ProgressOfActiveMission > 0);
+                // Disabled and enabled again, it counts each kill once.
+                MissionManager.Instance.enabled = false;
+                MissionManager.Instance.enabled = true;
+                game.Until(() => Object.FindObjectsOfType<Enemy>().Any(e => e.Tier == 1));
+                Enemy enemy = Object.FindObjectsOfType<Enemy>().First(e => e.Tier == 1);
+                int kills = MissionManager.Instance.MissionItems[MissionID.KillT1Enemy].Record;
+                enemy.Hit(1e9, Vector2.zero, enemy.transform.position);
+                Assert.Equal(kills + 1, MissionManager.Instance.MissionItems[MissionID.KillT1Enemy].Record);
                 game.Run("click btnMainMenu");
                 Assert.Equal("Kill 50 tier 1 enemies", GameSession.Text("missionDesc"));
 
@@ -287,6 +295,13 @@ namespace GartaNix.Tests
                 game.Cheat("Skip Mission Cooldown");
                 game.Run("wait 0.1");
                 Assert.NotEqual(MissionID.KillT1Enemy, MissionManager.Instance.ActiveMissionID);
+                Assert.False(MissionManager.Instance.IsActiveMissionCompleted);
+
+                // Half an hour in the background also ends the cooldown.
+                game.Cheat("Complete Mission");
+                game.Run("wait 0.1", "click popupMission/OnOkBtnClicked", "focus false");
+                Set(MissionManager.Instance, "lastActivateTime", DateTime.Now.AddMinutes(-31));
+                game.Run("focus true", "wait 0.1");
                 Assert.False(MissionManager.Instance.IsActiveMissionCompleted);
             }
         }
