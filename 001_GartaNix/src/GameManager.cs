@@ -156,11 +156,13 @@ public class GameManager : MonoBehaviour
     public void PauseGame()
     {
         Time.timeScale = 0.0f;
+        isPaused = true;
     }
     
     public void ResumeGame()
     {
         Time.timeScale = 1.0f;
+        isPaused = false;
     }
 
     private void OnIVFinished(AdsLocation location, bool res)

@@ -216,11 +216,13 @@ namespace GartaNix.Tests
                 game.Run("click btnMainMenu", "click boosterAdBtn/button", "wait 1.5");
                 Assert.True(Shown<FakeAdsView>("_display"));
                 Assert.Equal(0f, Time.timeScale);
+                Assert.True(GameManager.IsPaused);
 
                 game.Run("click OnCloseAds");
                 Assert.False(Shown<FakeAdsView>("_display"));
                 Assert.True(GameManager.Instance.IsInBoostAdEffect);
                 Assert.Equal(1f, Time.timeScale);
+                Assert.False(GameManager.IsPaused);
             }
         }
 
