@@ -119,13 +119,12 @@ public class TrackingData
             }
             // This increments the restored id, so each session starts a new wave number.
             instance.ResetWave();
+            // Subscribed once, with the instance, so a second Init does not count each event twice.
+            TrackingGameEvents.ON_START_IDLE += instance.OnStartIdle;
+            TrackingGameEvents.ON_TAP += instance.OnTap;
+            TrackingGameEvents.ON_ENEMY_HIT += instance.OnEnemyHit;
+            TrackingGameEvents.ON_SKILL_USED += instance.OnSkillUsed;
         }
-        // These subscriptions run on every Init call, including when the instance already exists.
-        // Calling Init twice makes each handler fire twice.
-        TrackingGameEvents.ON_START_IDLE += instance.OnStartIdle;
-        TrackingGameEvents.ON_TAP += instance.OnTap;
-        TrackingGameEvents.ON_ENEMY_HIT += instance.OnEnemyHit;
-        TrackingGameEvents.ON_SKILL_USED += instance.OnSkillUsed;
     }
 
     public static TrackingData GetInstance()

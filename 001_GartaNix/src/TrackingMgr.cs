@@ -661,7 +661,7 @@ public class TrackingMgr
 
     public void GlotTrackUserDemographicsInfo(int user_age, int user_gender)
     {
-        Utility.Log("GlotTrackUserDemographicsInfo user_age = " + 0);
+        Utility.Log("GlotTrackUserDemographicsInfo user_age = " + user_age);
 
         LoopWrapper.TrackingEvent trackingEvent = Singleton<LoopWrapper>.Instance.CreateTrackingEvent(187101);
 

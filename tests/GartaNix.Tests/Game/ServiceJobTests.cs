@@ -197,6 +197,19 @@ namespace GartaNix.Tests
         }
 
         [Fact]
+        public void ClearProfileReloadsTheGameWhichTracksEachTapOnce()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Cheat("Clear profile");
+                game.Run("wait 1", "type inputAge 25", "click genderMale", "click buttonAccept", "click Accept", "click OnFirstBuy", "wait 2");
+                long taps = TrackingData.GetInstance().tapCount;
+                game.Run("tap 540 1200");
+                Assert.Equal(taps + 1, TrackingData.GetInstance().tapCount);
+            }
+        }
+
+        [Fact]
         public void UnmatchedCommandChangesNothing()
         {
             using (GameSession game = new GameSession())
