@@ -57,8 +57,7 @@ public class RateGameManager : MonoBehaviour
             return false;
         }
 
-        // With start 11 and loop 5, shows on waves 14, 19, 24...; with waveLoop 0 the % throws
-        // DivideByZeroException.
+        // With start 11 and loop 5, shows on waves 14, 19, 24...
         long wave = SpawnManager.Instance.CurrentWave - waveIndexStartShow + 1;
         bool result = wave >= 0 && wave % waveLoop == 0;
         return result;
@@ -114,7 +113,11 @@ public class RateGameManager : MonoBehaviour
         }
 
         waveIndexStartShow = rateGameJson["waveIndexStartShow"].AsInt;
-        waveLoop = rateGameJson["waveLoop"].AsInt;
+        // A missing or zero loop keeps the current one, as the % in CanShowRateGame needs one.
+        if (rateGameJson["waveLoop"].AsInt > 0)
+        {
+            waveLoop = rateGameJson["waveLoop"].AsInt;
+        }
         maxDeniedTimes = rateGameJson["maxDeniedTimes"].AsInt;
     }
 }

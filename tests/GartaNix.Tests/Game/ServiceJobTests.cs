@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Linq;
+using System.Text.Json.Nodes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -108,6 +109,30 @@ namespace GartaNix.Tests
                     game.Run("click OnDeniedPressed");
                     Assert.False(Shown<RateGamePopup>("Display"));
                 }
+            }
+        }
+
+        [Fact]
+        public void RatePromptKeepsItsLoopWhenTheRemoteConfigLacksIt()
+        {
+            JsonObject rateGame = atlas.AtlasStandIn.Settings["crmConfig"]["game"]["RateGame"].AsObject();
+            JsonNode loop = rateGame["waveLoop"];
+            rateGame.Remove("waveLoop");
+            try
+            {
+                using (GameSession game = new GameSession())
+                {
+                    game.Until(RemoteConfigApplied);
+                    // Start 8 from the server, loop 5 from the bundled config: shown on wave index 12.
+                    game.Cheat("WaveID +10", "Clear All Enemies And Win", "Clear All Enemies And Win");
+                    Assert.False(Shown<RateGamePopup>("Display"));
+                    game.Cheat("Clear All Enemies And Win");
+                    Assert.True(Shown<RateGamePopup>("Display"));
+                }
+            }
+            finally
+            {
+                rateGame["waveLoop"] = loop;
             }
         }
 
