@@ -562,9 +562,13 @@ public class SoundMgr : MonoBehaviour
             else
             {
                 continuesSfxSrc = PlaySFX(soundID);
-                // Resumes from the sample position saved by PauseSFX; the dictionary only holds an
-                // entry once PauseSFX has run for this ID.
-                continuesSfxSrc.timeSamples = continuosTimeSampleDict[soundID];
+                // Resumes from the sample position saved by PauseSFX; a sound never paused plays
+                // from the start, and one that PlaySFX did not play is left alone.
+                int timeSamples;
+                if (continuesSfxSrc != null && continuosTimeSampleDict.TryGetValue(soundID, out timeSamples))
+                {
+                    continuesSfxSrc.timeSamples = timeSamples;
+                }
             }
         }
     }
