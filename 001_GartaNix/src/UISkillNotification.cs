@@ -13,10 +13,10 @@ public class UISkillNotification : MonoBehaviour {
 
     /// <summary>
     /// Lights the badge when the tower reaches exactly one level past a skill's unlock level. It
-    /// checks from index 2 up to, but not including, the last entry.
+    /// checks from index 2 up to and including the last entry.
     /// </summary>
     public void CheckNewSkillAvailable () {
-        for (int i = 2; i < skillConfig.skills.Length - 1; i++) {
+        for (int i = 2; i < skillConfig.skills.Length; i++) {
             if (tower.TotalLevel == skillConfig.skills[i].LvlToUnlock + 1) {
                 TurnOn ();
                 return;
