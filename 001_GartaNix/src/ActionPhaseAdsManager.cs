@@ -617,9 +617,6 @@ public class ActionPhaseAdsManager : MonoBehaviour
         request.onAdError = () =>
         {
             Utility.LogError("[ActionPhaseAdsManager] ENTER_SECTION_DOUBLE_IDLE_EARNING onAdError");
-            // An error here destroys this manager's GameObject before the finished event is
-            // raised.
-            Destroy(this.gameObject);
             GameEvents.ON_IV_FINISHED(AdsLocation.ENTER_SECTION_DOUBLE_IDLE_EARNING, false);
         };
 

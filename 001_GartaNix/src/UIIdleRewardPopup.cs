@@ -62,11 +62,10 @@ public class UIIdleRewardPopup : MonoBehaviour
         // other players fall through to the ad-availability check.
         if (ProfileManager.Instance.userProfile.isRemovedAds && btnDoubleEarningRemovedAds.gameObject.activeSelf)
         {
-            // Int64.MaxValue marks that no cooldown has been recorded; the current time is stored
-            // at once, so the next frame measures from now.
+            // Int64.MaxValue marks that no cooldown has been recorded: the button is free until
+            // its first use starts one.
             if (ProfileManager.Instance.userProfile.LastDoubleIdleDate == Int64.MaxValue)
             {
-                ProfileManager.Instance.userProfile.LastDoubleIdleDate = DateTime.Now.ToBinary();
                 btnDoubleEarningRemovedAds.interactable = true;
                 txtTime.gameObject.SetActive(false);
             }

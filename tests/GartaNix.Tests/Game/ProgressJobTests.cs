@@ -166,6 +166,30 @@ namespace GartaNix.Tests
         }
 
         [Fact]
+        public void AFailedIdleAdKeepsTheAdsManagerAndTheRemovedAdsDoubleIsFreeBeforeItsFirstUse()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Run("click OnFirstBuy", "wait 2");
+                game.Restart();
+                ProfileManager.Instance.userProfile.LastDate = DateTime.Now.AddHours(-1).ToBinary();
+                WaitOnline();
+                game.Run("wait 6", "click btnDoubleEarningNormal");
+                // The SDK reports an error for the idle ad while it shows.
+                LoopWrapper.Instance.OnAdError(atlas.AdsManager.AdType.INCENTIVISED, atlas.AdsManager.AdProvider.GLADS, atlas.AdsManager.SdkResult.ADS_UNKNOWN_ERROR, PointcutTrigger.GetLocationString(AdsLocation.ENTER_SECTION_DOUBLE_IDLE_EARNING));
+                game.Run("wait 1");
+                Assert.NotNull(GameSession.Find<ActionPhaseAdsManager>());
+
+                game.Run("click popupIdle/OnOkBtnClicked");
+                game.Cheat("No Ads Flow");
+                game.Restart();
+                ProfileManager.Instance.userProfile.LastDate = DateTime.Now.AddHours(-1).ToBinary();
+                game.Run("wait 1");
+                Assert.True(Button("popupIdle/btnDoubleEarningRemovedAds").interactable);
+            }
+        }
+
+        [Fact]
         public void BoosterAdDoublesTheCoinsOfEachHitWhileActive()
         {
             using (GameSession game = new GameSession())
