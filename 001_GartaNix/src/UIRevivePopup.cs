@@ -186,7 +186,8 @@ public class UIRevivePopup : MonoBehaviour
     }
     void RunTimerAndShowButton()
     {
-        btnReviveNormal.gameObject.SetActive(true);
+        // Only players with ads get the ad button back; the others keep the coin button alone.
+        btnReviveNormal.gameObject.SetActive(!ProfileManager.Instance.userProfile.isRemovedAds);
         sliderTimer.gameObject.SetActive(true);
         canTimerRun = true;
     }

@@ -240,6 +240,19 @@ namespace GartaNix.Tests
         }
 
         [Fact]
+        public void ARemovedAdsRevivePopupOffersNoAdAfterTheAppRegainsFocus()
+        {
+            using (GameSession game = new GameSession())
+            {
+                game.Cheat("No Ads Flow", "WaveID +10");
+                game.Until(() => GameSession.Active("btnReviveRemovedAds"));
+                game.Run("focus false", "focus true", "wait 0.6");
+                Assert.True(GameSession.Active("btnReviveRemovedAds"));
+                Assert.False(GameSession.Active("btnReviveNormal"));
+            }
+        }
+
+        [Fact]
         public void TowerSkillsAreChosenInThePanelAndEachOfTheTwelveActsThenCoolsDown()
         {
             using (GameSession game = new GameSession())
