@@ -125,8 +125,8 @@ public class DebugConsoleView : MonoSingleton<DebugConsoleView>
     // Returns the container visibility
     public bool IsActive
     {
-        // Reports activeSelf, not whether the container sits on-screen.
-        get { return consoleContainer.activeSelf; }
+        // Active and not moved off-screen.
+        get { return consoleContainer.activeSelf && consoleContainer.transform.position.x != HIDDEN_POS_X; }
     }
 
     #region Public Interface
@@ -257,6 +257,8 @@ public class DebugConsoleView : MonoSingleton<DebugConsoleView>
     private void InputListener(string value)
     {
         previousInputText = value;
+        // An edit drops the command Tab completed; the line is matched again from its text.
+        currentCommand = string.Empty;
     }
 
     private void OnDestroy()
@@ -313,12 +315,20 @@ public class DebugConsoleView : MonoSingleton<DebugConsoleView>
     {
         // Matches against the currentCommand field, not the argument. A key equal to it wins;
         // otherwise the first key containing it, ignoring case, wins in dictionary order. An empty
-        // search matches every key. The argument is returned only when nothing matches.
+        // search matches no key. A line that matches none may end with an argument after its
+        // last space: then the first command taking one whose key contains the text before that
+        // space wins. The argument is returned only when nothing matches.
         if (debugCommands.ContainsKey(currentCommand))
             return currentCommand;
         foreach (var debugCommand in debugCommands)
         {
-            if (debugCommand.Key.ToLower().Contains(currentCommand.ToLower()))
+            if (currentCommand != string.Empty && debugCommand.Key.ToLower().Contains(currentCommand.ToLower()))
+                return debugCommand.Key;
+        }
+        int index = currentCommand.LastIndexOf(' ');
+        foreach (var debugCommand in debugCommands)
+        {
+            if (index > 0 && debugCommand.Value is StringParamDelegateCommand && debugCommand.Key.ToLower().Contains(currentCommand.Substring(0, index).ToLower()))
                 return debugCommand.Key;
         }
         return command;

@@ -206,6 +206,26 @@ namespace GartaNix.Tests
         }
 
         [Fact]
+        public void DebugConsoleRunsTheLineAsEditedAfterTabAndPassesATypedArgument()
+        {
+            using (GameSession game = new GameSession())
+            {
+                string arg = null;
+                MonoSingleton<DebugConsoleView>.Instance.AddDebugCommand("Echo", new DebugConsoleView.StringParamDelegateCommand(a => arg = a));
+                game.Cheat("Echo 42");
+                Assert.Equal("42", arg);
+
+                double coins = GameManager.Instance.RealCurrency;
+                long wave = SpawnManager.Instance.CurrentWave;
+                game.Run("type inputField Add 1K", "key Tab");
+                game.Cheat("WaveID +1");
+                game.Run("type inputField Add 1K", "key Tab", "click listCmdButton");
+                Assert.Equal(wave + 1, SpawnManager.Instance.CurrentWave);
+                Assert.Equal(coins, GameManager.Instance.RealCurrency);
+            }
+        }
+
+        [Fact]
         public void LocalNotificationsAreScheduledOnPauseAndQuitAndCancelledOnResume()
         {
             using (GameSession game = new GameSession())
