@@ -407,8 +407,6 @@ public class NewVersionUtils : MonoBehaviour
 
         if (versionUpdateStatus == PandoraUpdateStatus.REQUIRED) {
             ShowRequiredNVS(GetLocalizeText(Language.English));
-        } else {
-            ActionExt.Raise(UIEvent.END_NEW_VERSION_POPUP);
         }
     }
 }

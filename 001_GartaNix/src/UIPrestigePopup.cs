@@ -66,7 +66,8 @@ public class UIPrestigePopup : MonoBehaviour
             return;
         }
 
-        txtCurrentWave.text = SpawnManager.Instance.CurrentWave.ToString();
+        // Waves are counted from 0 and shown from 1, as the required wave below.
+        txtCurrentWave.text = (SpawnManager.Instance.CurrentWave + 1).ToString();
         txtTotalLevel.text = TowerManager.Instance.CurrentTotalLevel.ToString();
         txtCurrentRate.text = "x" + PrestigeManager.Instance.BonusFactor;
         txtNextRate.text = "x" + PrestigeManager.Instance.NextBonusFactor;
