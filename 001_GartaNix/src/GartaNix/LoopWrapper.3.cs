@@ -49,9 +49,8 @@ namespace GartaNix
 			ReadAYCEFileAndDecrypt("content.bin");
 			UpdateAYCEDataToLoopSettings();
 
-			// Start sets the flag back to true at the end, so the retry loop in
-			// UpdateInitializeBridge does not run once Start has returned. Only the timer and flag
-			// state set here are used by that loop.
+			// The flag stays false until a federation probe succeeds, so the retry loop in
+			// UpdateInitializeBridge probes again every 5 seconds until then.
 			s_bridgeInitialized = false;
 			s_brideInitRetryTimer = new atlas.Timer(5f, true);
 			Bridge.Start();
@@ -81,12 +80,9 @@ namespace GartaNix
 			EnableLocalPushNotification = GetLoopConfig().enableLocalPN;
 			EnableOnlinePushNotification = GetLoopConfig().enableOnlinePN;
 
-			// One Update pass is run before the flag is set to true. This lets
-			// UpdateInitializeBridge tick the new timer once and lets the module updates run with
-			// the flag still false.
+			// One Update pass is run here, so UpdateInitializeBridge sends the first probe at once
+			// (the new timer starts done).
 			Update(0.0f);
-
-			s_bridgeInitialized = true;
 		}
 
 		public void OnApplicationQuit()
