@@ -716,9 +716,12 @@ namespace GartaNix
 			postContent.Picture = picture;
 			postContent.GameName = gameName;
 
-			// Adds to the post handlers and never removes, so each share call leaves one more
-			// listener that fires on every later post result.
-			facebookPostToWallResultHandler += postAction;
+			// A non-null postAction replaces the post handlers, as in LogInFacebook, so each post
+			// result reaches the callback of its own share only.
+			if (postAction != null)
+			{
+				facebookPostToWallResultHandler = postAction;
+			}
 			FacebookShare(postContent, lang);
 		}
 

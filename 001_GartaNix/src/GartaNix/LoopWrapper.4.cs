@@ -226,7 +226,7 @@ namespace GartaNix
                         // errorMsg is only logged. The handler gets the result code alone.
                         if (facebookPostToWallResultHandler != null)
                         {
-                            facebookPostToWallResultHandler(SocialResultCode.SUCCESSFUL);
+                            facebookPostToWallResultHandler(success ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED);
                         }
                     }
                     break;
