@@ -33,7 +33,7 @@ namespace atlas.IAP
         public static int GetIAPData(StringBuilder data, int bufferSize)
         {
             data.Clear().Append(StoreData);
-            return 0;
+            return data.Length;
         }
 
         public static void IAPBuy(string entryId)

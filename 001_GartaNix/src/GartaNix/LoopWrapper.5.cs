@@ -244,7 +244,7 @@ namespace GartaNix
 
                         Utility.Log("[GartaNix.SocialHelper] ProcessSocialServiceEvent() GET_USER_ID_RESULT success:" + success + " userId:" + userID + " errorMsg:" + errorMsg);
                         if (gameServiceGetUserIdResultHandler != null)
-                            gameServiceGetUserIdResultHandler(SocialResultCode.SUCCESSFUL, userID, errorMsg);
+                            gameServiceGetUserIdResultHandler((success ? SocialResultCode.SUCCESSFUL : SocialResultCode.FAILED), userID, errorMsg);
                     }
                     break;
                 case SocialResultType.GET_USERNAME_RESULT:
@@ -486,7 +486,7 @@ namespace GartaNix
             // matches the size reported by the native side.
             buffer.Capacity = jsonDataSize;
             jsonDataSize = atlas.IAP.IAPManager.GetIAPData(buffer, buffer.Capacity);
-            if (jsonDataSize != 0)
+            if (jsonDataSize == 0)
             {
                 Utility.Log("[GartaNix.IAPHelper] Load failed: ATLAS_GetIAPData return 0");
                 return null;
@@ -528,7 +528,7 @@ namespace GartaNix
         public bool BuyItem(string entryId)
         {
             Boolean isValid = false;
-            foreach (Item itm in m_items)
+            foreach (Item itm in m_items ?? new Item[0])
             {
                 // Comparison is an exact, case-sensitive string match.
                 if (entryId == itm.entry_id)
