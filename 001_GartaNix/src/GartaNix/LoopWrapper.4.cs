@@ -533,11 +533,10 @@ namespace GartaNix
             // Passing null clears the callback, so no later config is delivered.
             gameConfigCallback = action;
 
-            // It fires straight away only while the status is UNKNOWN_ERROR. If it is registered
-            // after a fetch has already finished as SUCCESSFUL, it is not called until the next
-            // fetch.
+            // It fires straight away only when a fetch has already finished as SUCCESSFUL, with
+            // that config; otherwise it waits for the fetch to deliver it.
             if (gameConfigCallback != null)
-                if (gameCampaignStatus == ACTION_RESULT.UNKNOWN_ERROR)
+                if (gameCampaignStatus == ACTION_RESULT.SUCCESSFUL)
                     gameConfigCallback(gameCampaign);
         }
 
