@@ -157,7 +157,7 @@ namespace GartaNix
             {
                 // The span is stored as whole and fractional seconds. For example, 1.5 minutes
                 // gives "90".
-                mExpirationDuration = value.TotalSeconds.ToString();
+                mExpirationDuration = value.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 Utility.Log("[GartaNix.LeaderboardHelper] Expiration duration " + mExpirationDuration);
             }
         }
@@ -224,7 +224,7 @@ namespace GartaNix
             }
 
             // When both expiration values are set, the duration is cleared and the date is kept.
-            // Neither value is added to the post form below.
+            // RequestPostEntry adds the value that is set to the post form.
             if(false == string.IsNullOrEmpty(mExpirationDate) && false == string.IsNullOrEmpty(mExpirationDuration))
             {
                 mExpirationDuration = string.Empty;
@@ -266,9 +266,17 @@ namespace GartaNix
             postData.AddField("sort", (mIsAscendent) ? "asc" : "desc");
 
             postData.AddField("display_name", DisplayName);
-            postData.AddField("score", score.ToString());
+            postData.AddField("score", score.ToString(System.Globalization.CultureInfo.InvariantCulture));
             postData.AddField("replace_score_if", mReplaceScoreIf);
             postData.AddField("access_token", access_token);
+            if(false == string.IsNullOrEmpty(mExpirationDate))
+            {
+                postData.AddField("expiration_date", mExpirationDate);
+            }
+            if(false == string.IsNullOrEmpty(mExpirationDuration))
+            {
+                postData.AddField("expiration_duration", mExpirationDuration);
+            }
 
 
             string url = (gamePortalURL.ToString() + "/" + config.pid + "/Scripts/EntryPoint_portal.wsgi");
@@ -433,8 +441,12 @@ namespace GartaNix
                 }
             }
 
-            // m_getLeaderboardCallbackHandler is invoked without a null check, so calling it with
-            // no callback registered throws here.
+            // With no callback registered (for example the refetch after a 409 post reply) the
+            // result is only kept in s_leaderboards and BestScore.
+            if(m_getLeaderboardCallbackHandler == null)
+            {
+                return;
+            }
             if(resultCode == LBResultCode.SUCCESS)
             {
                 // Only the first parsed leaderboard goes to callbacks, tagged with the request
@@ -661,18 +673,22 @@ namespace GartaNix
             }
         }
 
+        // Kept in static fields, like s_leaderboardCallbackPtr, so the delegates stay referenced
+        // for as long as native code may call them.
+        private static atlas.PopUpsLib.CallbackDelegate_PopUpsRedirect s_popUpRedirectCallbackPtr = null;
+        private static atlas.PopUpsLib.CallbackDelegate_PopUpShown s_popUpShownCallbackPtr = null;
+        private static atlas.PopUpsLib.CallbackDelegate_PopUpClosed s_popUpClosedCallbackPtr = null;
+
         void Start_PopUp()
         {
-            // These delegates are locals, so nothing in this class keeps them alive after
-            // registration.
-            atlas.PopUpsLib.CallbackDelegate_PopUpsRedirect popUpRedirectCallbackPtr = Callback_PopUpRedirect;
-            atlas.PopUpsLib.RegisterOnPopUpRedirectCallback(popUpRedirectCallbackPtr);
+            s_popUpRedirectCallbackPtr = Callback_PopUpRedirect;
+            atlas.PopUpsLib.RegisterOnPopUpRedirectCallback(s_popUpRedirectCallbackPtr);
 
-            atlas.PopUpsLib.CallbackDelegate_PopUpShown popUpShownCallbackPtr = Callback_PopUpShown;
-            atlas.PopUpsLib.RegisterOnPopUpShownCallback(popUpShownCallbackPtr);
+            s_popUpShownCallbackPtr = Callback_PopUpShown;
+            atlas.PopUpsLib.RegisterOnPopUpShownCallback(s_popUpShownCallbackPtr);
 
-            atlas.PopUpsLib.CallbackDelegate_PopUpClosed popUpClosedCallbackPtr = Callback_PopUpClosed;
-            atlas.PopUpsLib.RegisterOnPopUpClosedCallback(popUpClosedCallbackPtr);
+            s_popUpClosedCallbackPtr = Callback_PopUpClosed;
+            atlas.PopUpsLib.RegisterOnPopUpClosedCallback(s_popUpClosedCallbackPtr);
         }
 
         [AOT.MonoPInvokeCallbackAttribute(typeof(atlas.PopUpsLib.CallbackDelegate_PopUpsRedirect))]
