@@ -456,8 +456,10 @@ namespace GartaNix
         public ACTION_RESULT SetAgeAndGender(uint age, Gender gender)
         {
             Utility.Log("[GartaNix.UserProfile] Set age: " + age);
-            // Only ages 1 to 99 are stored and saved. Gender is still set in memory when the age
-            // is rejected, but it is not written to the file on that path.
+            profile.gender = gender;
+
+            // Only ages 1 to 99 are stored and saved, with the gender. Gender is still set in
+            // memory when the age is rejected, but it is not written to the file on that path.
             if (age > 0 && age < 100)
             {
                 profile.age = age;
@@ -479,8 +481,6 @@ namespace GartaNix
             }
             else
                 Utility.LogError("[GartaNix.UserProfile] Invalid age number. It must be between 1-99.");
-
-            profile.gender = gender;
 
             if (this.IsGaiaInit())
             {
@@ -754,7 +754,10 @@ namespace GartaNix
             ev.jsondata = responseData.privacyPolicyRawAnswer;
             ev.errorCode = errorCode;
             ev.type = UserProfileEventType.PRIVACY_POLICY_CALLBACK;
-            Singleton<LoopWrapper>.Instance.m_UserProfileEventQueue.Enqueue(ev);
+            lock (Singleton<LoopWrapper>.Instance.m_UserProfileEventQueue)
+            {
+                Singleton<LoopWrapper>.Instance.m_UserProfileEventQueue.Enqueue(ev);
+            }
         }
 
         public void RegisterSetAgeCallback(SetAgeCallback cb)
@@ -768,15 +771,19 @@ namespace GartaNix
         }
 
         /// <summary>
-        /// One queued event is handled per call.
+        /// One queued event is handled per call. The queue is locked, as the native callback may
+        /// fill it from another thread.
         /// </summary>
         void UserProfileUpdate()
         {
-            if (m_UserProfileEventQueue.Count > 0)
+            UserProfileEvent ev = null;
+            lock (m_UserProfileEventQueue)
             {
-                UserProfileEvent ev = m_UserProfileEventQueue.Dequeue();
-                ProcessUserProfileEvent(ev);
+                if (m_UserProfileEventQueue.Count > 0)
+                    ev = m_UserProfileEventQueue.Dequeue();
             }
+            if (ev != null)
+                ProcessUserProfileEvent(ev);
         }
 
         void ProcessUserProfileEvent(UserProfileEvent ev)
