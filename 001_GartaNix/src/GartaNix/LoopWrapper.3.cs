@@ -513,13 +513,14 @@ namespace GartaNix
 			return Bridge.ATLAS_IsMicrophonePermissionEnabled();
 		}
 
+		// The microphone request has its own guard flag, so a storage request does not block it.
+		bool m_isRequestMicrophonePermission = false;
+
 		public void RequestMicrophonePermission()
 		{
-			// This shares its guard flag with the storage request, so a granted or pending request
-			// of either kind blocks the other.
-			if (!m_isRequestStoragePermission)
+			if (!m_isRequestMicrophonePermission)
 			{
-				m_isRequestStoragePermission = Bridge.ATLAS_RequestMicrophonePermission();
+				m_isRequestMicrophonePermission = Bridge.ATLAS_RequestMicrophonePermission();
 			}
 		}
 
