@@ -316,14 +316,14 @@ namespace atlas
 		static void OnAdLoaded(int adType, int adProvider, string location)
 		{
 			// The listener set is locked during the whole dispatch because native callbacks may
-			// arrive on a thread other than the one calling Register or UnregisterAdListener. A
-			// listener that registers or unregisters from inside its handler on the same thread
-			// re-enters this lock and then changes the set mid-foreach, which throws
-			// InvalidOperationException. A listener that blocks on another thread trying to take
-			// this lock can deadlock.
+			// arrive on a thread other than the one calling Register or UnregisterAdListener. Each
+			// dispatch walks a copy of the set, so a listener that registers or unregisters from
+			// inside its handler on the same thread (re-entering this lock) changes only the set,
+			// and the event still reaches every listener of the copy. A listener that blocks on
+			// another thread trying to take this lock can deadlock.
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					// The native ints are cast straight to the enums with no range check, so an
 					// unknown value reaches listeners as an unnamed enum value rather than an
@@ -337,7 +337,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdView((AdType)adType, (AdProvider)adProvider, location, uuid, campaignID, creativeID);
 				}
@@ -348,7 +348,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					// errorCode is cast to SdkResult even when the native library returns a code
 					// that is not declared, so listeners should handle values outside the enum.
@@ -361,7 +361,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdClicked((AdType)adType, (AdProvider)adProvider, location, uuid);
 				}
@@ -372,7 +372,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdFinished((AdType)adType, (AdProvider)adProvider, location, uuid, campaignID, creativeID);
 				}
@@ -383,7 +383,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdRequest((AdType)adType, (AdProvider)adProvider, location);
 				}
@@ -394,7 +394,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdChangeProvider((AdType)adType, (AdProvider)adProvider, location);
 				}
@@ -410,7 +410,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdCheckAdAvailable((AdType)adType, (AvailabilityStatus)status, location);
 				}
@@ -424,7 +424,7 @@ namespace atlas
 			bool rewardDeliveredBool = rewardDelivered == 0 ? false : true;
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnIncentivizedAdReward((AdType)adType, (AdProvider)adProvider, rewardDeliveredBool, rewardName, location, uuid, campaignID, creativeID);
 				}
@@ -435,7 +435,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdInGameRedirectTo((AdType)adType, destination);
 				}
@@ -446,7 +446,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdHasResumedUserMusic();
 				}
@@ -457,7 +457,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnMRAIDBannerWillExpand(location);
 				}
@@ -468,7 +468,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnAdWillPauseUserMusic();
 				}
@@ -479,7 +479,7 @@ namespace atlas
 		{
 			lock (s_lock)
 			{
-				foreach (var listener in s_listeners)
+				foreach (var listener in new List<IAdsListener>(s_listeners))
 				{
 					listener.OnMRAIDBannerWasClosed(location);
 				}
