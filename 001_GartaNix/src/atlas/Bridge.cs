@@ -254,8 +254,16 @@ namespace atlas
         public static void Start()
         {
             PrintLog("Bridge::Start()");
-            SetGameConfig(androidConfig);
-            string returnStr = JsonUtility.ToJson(androidConfig);
+            // The configuration of the platform built for; Android unless iOS or Windows.
+#if UNITY_IOS
+            GameConfig config = iOSConfig;
+#elif UNITY_STANDALONE_WIN
+            GameConfig config = win32Config;
+#else
+            GameConfig config = androidConfig;
+#endif
+            SetGameConfig(config);
+            string returnStr = JsonUtility.ToJson(config);
 
             // The log callback must be set through RegisterLogCallback before Start.
             // Marshal.GetFunctionPointerForDelegate throws on a null delegate.
