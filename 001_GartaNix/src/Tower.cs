@@ -259,12 +259,14 @@ public class Tower : MonoBehaviour
             reloadTime = speed / skillConfig.BurstExtraSpeedFactor;
         }
 
-        // The reload is capped at 10 shots per second; any faster rate becomes a damage multiplier
-        // instead, e.g. 25 bullets per second gives 25 / 10 = 2.5x damage per shot.
+        // The reload is capped at 10 shots per second; any faster rate, burst included, becomes a
+        // damage multiplier instead, e.g. 25 bullets per second gives 25 / 10 = 2.5x damage per
+        // shot; under the cap the multiplier is 1.
+        excessDmgMultiplier = 1;
         if (reloadTime < 0.1)
         {
+            excessDmgMultiplier = 0.1 / reloadTime;
             reloadTime = 0.1;
-            excessDmgMultiplier = bulletsPerSec / 10;
         }
 
         currentReloadTime += Time.deltaTime;
@@ -353,7 +355,7 @@ public class Tower : MonoBehaviour
 
         if (speed < towerConfig.MinAttSpeed)
         {
-            damage = damage * towerConfig.MinAttSpeed / speed;
+            damage = towerConfig.GetAttDamageValue(DamageLevel) * towerConfig.MinAttSpeed / speed;
             speed = towerConfig.MinAttSpeed;
         }
 
