@@ -41,9 +41,9 @@ public class BossCloned : Boss
             
             SpawnManager.Instance.BossHp = life;
             
-            // Truncated here rather than rounded up as in BossArmy, so a threshold of 0.3 gives 3
-            // steps.
-            thresholdCount = (int)(1f / enemyConfig.BossCloned.SplitThreshold);
+            // One step less than BossArmy's rounded-up count, so the first step lies below full
+            // health: a threshold of 0.3 gives 3 steps, 0.5 gives 1.
+            thresholdCount = Mathf.CeilToInt(1f / enemyConfig.BossCloned.SplitThreshold) - 1;
         }
         else
         {
@@ -58,8 +58,7 @@ public class BossCloned : Boss
         InitSpeed();
     }
     /// <summary>
-    /// isInvulnerable is set during the vanish but this method does not check it, so hits still
-    /// land then.
+    /// Hits that land while isInvulnerable is set during the vanish only clear their queued damage.
     /// </summary>
     public override void Hit(double damage, Vector2 repulseForce, Vector3 hitPos, SkillType skillType = SkillType.NONE, bool isTap = false, bool isCritical = false, int skillTrackingId = 0)
     {
@@ -76,6 +75,10 @@ public class BossCloned : Boss
         }
 
         hitBucket.Remove(damage);
+        if (isInvulnerable)
+        {
+            return;
+        }
 
         if (damage >= CurrentLife)
         {
