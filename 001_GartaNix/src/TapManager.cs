@@ -80,6 +80,8 @@ public class TapManager : MonoBehaviour
 
                     // Dead enemies are skipped. So are enemies above a height cutoff, which is
                     // 5.25 for bosses and 4.5 for everything else.
+                    if (tempEnemy == null)
+                        continue;
                     if (tempEnemy.IsDead)
                         continue;
                     if (tempEnemy is Boss)
