@@ -376,12 +376,11 @@ public class TowerSkillController : MonoBehaviour
             field.transform.position = Vector3.zero;
 
             float enhanceFactor = IsEnhance ? skillConfig.EnhanceFactor : 1;
-            enhanceFactor += SkillLabManager.Instance.GetCurrentTotalSkillUpgrade(SkillType.DAMAGE_FIELD).DurationIncrement / 100f;
+            float durationFactor = 1 + SkillLabManager.Instance.GetCurrentTotalSkillUpgrade(SkillType.DAMAGE_FIELD).DurationIncrement / 100f;
 
             field.transform.position = Vector3.zero;
-            // The lab duration increment feeds the damage factor here; the field duration stays at
-            // the configured value.
-            field.Setup(tower.damage * skillConfig.DmgFieldDamageFactor * enhanceFactor, skillConfig.DmgFieldDuration);
+            // The lab duration increment lengthens the field; enhance raises its damage.
+            field.Setup(tower.damage * skillConfig.DmgFieldDamageFactor * enhanceFactor, skillConfig.DmgFieldDuration * durationFactor);
 
             SoundMgr.Instance.PlaySFX(SoundDefine.ID.AP_TOWER_SKILL_FIELD);
             cooldownCounters[CurrentSkill].Run(0);
