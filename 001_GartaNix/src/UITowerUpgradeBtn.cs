@@ -21,6 +21,7 @@ public class UITowerUpgradeBtn : MonoBehaviour, IPointerDownHandler, IPointerUpH
     private UnityEngine.UI.Button btn;
     private float timer;
     private bool isPressed;
+    private bool hasRepeated;
 
     [SerializeField]
     private UIUpgradePanel upgradePanel;
@@ -47,6 +48,7 @@ public class UITowerUpgradeBtn : MonoBehaviour, IPointerDownHandler, IPointerUpH
             OnBtnShortClicked();
             // Resetting the timer gives repeated firing while the button stays held.
             timer = 0;
+            hasRepeated = true;
             return;
         }
     }
@@ -55,14 +57,14 @@ public class UITowerUpgradeBtn : MonoBehaviour, IPointerDownHandler, IPointerUpH
     {
         isPressed = true;
         timer = 0;
+        hasRepeated = false;
     }
 
     public void OnPointerUp(PointerEventData pointerEventData)
     {
         isPressed = false;
-        // A hold that has already fired in Update leaves a timer under maxHoldTime, so releasing
-        // it fires one more time.
-        if (timer < maxHoldTime)
+        // Only a press that has not fired in Update yet fires on release.
+        if (!hasRepeated && timer < maxHoldTime)
         {
             OnBtnShortClicked();
         }
