@@ -118,6 +118,9 @@ public class TowerManager : MonoBehaviour
         {
             for (int i = 0; i < towers.Length; i++)
             {
+                if (!towers[i])
+                    continue;
+
                 if (towers[i].TotalLevel > 10)
                     return true;
             }
