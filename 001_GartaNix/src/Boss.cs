@@ -93,7 +93,7 @@ public abstract class Boss : Enemy
     protected virtual void AddReward(double damage, bool isCriticalCoin =false)
     {
         var bonusFactor = PrestigeManager.Instance.BonusFactor;
-        if (isCriticalHit)
+        if (isCriticalCoin)
         {
             bonusFactor *= 2;
         }

@@ -48,7 +48,7 @@ public class BossArmy : Boss
             t1CountTotal = (int)(t1TotalHp / t1Hp);
             
             // Number of splits over the fight; a threshold of 0.25 gives 4 splits, and the count
-            // per split is the total divided by that, truncated.
+            // per split is the total divided by that, truncated; the last split adds the rest.
             thresholdCount = Mathf.CeilToInt(1f / enemyConfig.BossArmy.SplitThreshold);
             t1CountPerSplit = t1CountTotal / thresholdCount;
         }
@@ -138,8 +138,9 @@ public class BossArmy : Boss
         Vector2 dir = Vector2.right;
         // Spreads the batch over a half circle starting to the right; a batch of one divides by
         // zero and a batch of zero spawns nothing.
-        var angleDelta = 180f / (t1CountPerSplit - 1);
-        for (int i = 0; i < t1CountPerSplit; i++)
+        int batch = thresholdCount > 0 ? t1CountPerSplit : t1CountPerSplit + t1CountTotal % Mathf.CeilToInt(1f / enemyConfig.BossArmy.SplitThreshold);
+        var angleDelta = 180f / (batch - 1);
+        for (int i = 0; i < batch; i++)
         {
             Vector3 pos = (Vector3)this.transform.position + (Vector3)dir * distanceFromCenter;
             var newEnemy = SpawnManager.Instance.AddEnemy(1, t1Hp);

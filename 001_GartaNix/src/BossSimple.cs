@@ -51,8 +51,8 @@ public class BossSimple : Boss
             t1CountTotal = (int)(t1TotalHp / t1Hp);
 
             thresholdCount = Mathf.CeilToInt(1f / enemyConfig.BossSimple.SplitThreshold);
-            // Integer division drops the remainder, e.g. 7 minions over 4 splits gives 1 per
-            // split, so 3 are never released.
+            // Integer division leaves a remainder, e.g. 7 minions over 4 splits gives 1 per
+            // split; the last split releases the 3 left over with its own.
             t1CountPerSplit = t1CountTotal / thresholdCount;
         }
         else
@@ -119,7 +119,8 @@ public class BossSimple : Boss
         float radius = 2f;
         int count = 0;
         WaitForEndOfFrame eof = new WaitForEndOfFrame();
-        for (int i = 0; i < t1CountPerSplit; i++)
+        int batch = thresholdCount > 0 ? t1CountPerSplit : t1CountPerSplit + t1CountTotal % Mathf.CeilToInt(1f / enemyConfig.BossSimple.SplitThreshold);
+        for (int i = 0; i < batch; i++)
         {
             var releasePos = transform.position + (Vector3)UnityEngine.Random.insideUnitCircle * radius;
             var newInstance = SpawnManager.Instance.AddEnemy((int)EnemyType.SIMPLE, t1Hp);
