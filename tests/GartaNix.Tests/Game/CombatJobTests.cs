@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using GartaNix;
@@ -138,6 +139,9 @@ namespace GartaNix.Tests
                 Assert.Equal(1000 - cost, Coins);
                 Assert.Equal(4, Tower0.TotalLevel);
                 Assert.Equal(LargeNumberDisplayer.NumberToString(Tower0.UpgradeDamageCost), GameSession.Text("txtDamageCost"));
+                // A hold past the repeat interval buys once as it repeats, and not again on release.
+                game.Run("hold btnDamage 0.5");
+                Assert.Equal(5, Tower0.TotalLevel);
             }
         }
 
@@ -149,6 +153,9 @@ namespace GartaNix.Tests
                 game.Cheat("WaveID +10");
                 // Rockets go for enemies that have come into view (below y 4.5).
                 game.Until(() => Enemies.Count(e => e.transform.position.y < 4f) > 4);
+                // A collider with the enemy tag and layer but no Enemy lies among them.
+                GameObject other = new GameObject("other") { tag = TagsManager.ENEMY_TAG, layer = LayerMask.NameToLayer(TagsManager.ENEMY_MASK) };
+                other.AddComponent<CircleCollider2D>();
                 game.Run("tap 540 1200");
                 Assert.Single(Object.FindObjectsOfType<TapRocket>());
                 Slider meter = GameSession.Find<UITapCounter>().GetComponentInChildren<Slider>();
@@ -193,8 +200,15 @@ namespace GartaNix.Tests
                 Assert.Equal(6, Object.FindObjectsOfType<BossBoomBomb>().Count(b => b.transform.parent == boom.transform));
 
                 game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
-                Boss<BossCloned>(game, 14);
-                game.Until(() => GameSession.Find<BossClonedFake>() != null, 5f);
+                BossCloned cloned = Boss<BossCloned>(game, 14);
+                // Health when the first split step (3 x 0.3) is crossed; no hit lands while the boss vanishes.
+                double vanished = 0;
+                game.Until(() =>
+                {
+                    vanished = vanished == 0 && cloned.CurrentLife < 0.9 * cloned.OriginalLife ? cloned.CurrentLife : vanished;
+                    return GameSession.Find<BossClonedFake>() != null;
+                }, 5f);
+                Assert.All(Object.FindObjectsOfType<BossClonedFake>(), f => Assert.Equal(vanished, f.CurrentLife));
                 Assert.Equal(2, Object.FindObjectsOfType<BossClonedFake>().Length);
                 double reward = TowerManager.Instance.HighestUpgradeCost * 3;
                 game.Until(() => GameSession.Active("popupBoss"));
@@ -284,6 +298,37 @@ namespace GartaNix.Tests
                     }
                     Assert.True(check(Activate(game)), skill.ToString());
                 }
+            }
+        }
+
+        [Fact]
+        public void TowerDamageFollowsTheLevelsAfterSpeedUpgradesAndABurstAndTheLabLengthensTheField()
+        {
+            using (GameSession game = new GameSession())
+            {
+                TowerConfig config = Resources.Load<TowerConfig>("Configs/TowerConfig");
+                game.Run("click OnFirstBuy");
+                // Levels 36 each: the speed is past its minimum, which is folded into damage once.
+                game.Cheat("TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10", "TowerLevel +10");
+                Assert.Equal(config.GetAttDamageAppliedByMinSpeed(36), Tower0.damage, 9);
+
+                game.Cheat("Unlock All Skills", "Add 10K coins");
+                Choose(game, "Tower0", SkillType.BURST);
+                game.Cheat("Reload All Skills");
+                Activate(game);
+                game.Until(() => !Tower0.IsBursting);
+                List<double> shots = new List<double>();
+                StatEvents.ON_DAMAGE_DEALT_BY_TOWERS += shots.Add;
+                game.Until(() => shots.Count > 10);
+                Assert.All(shots, d => Assert.Contains(d, TowerManager.Instance.GetTowers().Select(t => t.damage)));
+
+                Assert.True(SkillLabManager.Instance.UpgradeSkill(SkillType.DAMAGE_FIELD));
+                Choose(game, "Tower0", SkillType.DAMAGE_FIELD);
+                game.Cheat("Reload All Skills", "WaveID -10");
+                Activate(game);
+                // Lab level 1 lengthens the 5 s field by 5 %.
+                game.Run("wait 4.6");
+                Assert.NotNull(GameSession.Find<DamageField>());
             }
         }
 
