@@ -283,7 +283,7 @@ namespace GartaNix.Tests
                     (SkillType.DAMAGE_FIELD, dy => GameSession.Find<DamageField>() != null),
                     (SkillType.ELECTRIC, dy => dy == 0f && GameSession.Find<ElectricExplosion>() != null),
                     (SkillType.ENHANCE, dy => other.IsEnhance),
-                    (SkillType.RELOAD, dy => other.IsSkillReady()),
+                    (SkillType.RELOAD, dy => other.IsSkillReady() && !skills.IsSkillReady()),
                 };
                 foreach ((SkillType skill, Func<float, bool> check) in acts)
                 {
